@@ -1,0 +1,18 @@
+#!/usr/bin/env bash
+# Builds every part and runs the tests under Mono; ends with "N passed, N failed".
+set -e
+cd "$(dirname "$0")"
+export MONO_IOMAP=all
+dotnet build Backend.sln -nologo -v q
+runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
+set +e
+mono "$runner" tests/bin/Debug/net48/Tests.dll -noshadow | tee /tmp/xunit.out
+rc=${PIPESTATUS[0]}
+set -e
+line=$(grep -E "Total: [0-9]+" /tmp/xunit.out | tail -1)
+total=$(echo "$line" | sed -E 's/.*Total: ([0-9]+).*/\1/')
+errors=$(echo "$line" | sed -E 's/.*Errors: ([0-9]+).*/\1/')
+failed=$(echo "$line" | sed -E 's/.*Failed: ([0-9]+).*/\1/')
+skipped=$(echo "$line" | sed -E 's/.*Skipped: ([0-9]+).*/\1/')
+echo "$((total - failed - skipped - errors)) passed, $((failed + errors)) failed"
+exit $rc
