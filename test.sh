@@ -4,6 +4,12 @@ set -e
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
 dotnet build Backend.sln -nologo -v q
+# The database stand-in for the tests: a fresh database on port 14330 (tests/Base.config).
+db=$(mktemp -d)/test.db
+dotnet stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll 14330 "$db" db/schema.sql &
+sql_pid=$!
+trap 'kill $sql_pid 2>/dev/null' EXIT
+for i in $(seq 50); do (exec 3<>/dev/tcp/127.0.0.1/14330) 2>/dev/null && break; sleep 0.2; done
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
 set +e
 mono "$runner" tests/bin/Debug/net48/Tests.dll -noshadow | tee /tmp/xunit.out
