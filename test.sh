@@ -8,8 +8,13 @@ dotnet build Backend.sln -nologo -v q
 db=$(mktemp -d)/test.db
 dotnet stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll 14330 "$db" db/schema.sql &
 sql_pid=$!
-trap 'kill $sql_pid 2>/dev/null' EXIT
+trap 'kill $sql_pid 2>/dev/null; ./start-site.sh stop 18080' EXIT
 for i in $(seq 50); do (exec 3<>/dev/tcp/127.0.0.1/14330) 2>/dev/null && break; sleep 0.2; done
+# The site for the tests: a copy on port 18080 whose Base.config points at that database.
+site=$(mktemp -d)/web
+cp -r web "$site"
+sed -i 's/127.0.0.1,1433"/127.0.0.1,14330"/' "$site/Base.config"
+./start-site.sh "$site" 18080
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
 set +e
 mono "$runner" tests/bin/Debug/net48/Tests.dll -noshadow | tee /tmp/xunit.out

@@ -8,7 +8,7 @@ using Business;
 using Common;
 using System.Security.Cryptography;
 
-public partial class system_userList : AdminPageBase
+public partial class system_userInfo : AdminPageBase
 {
     public string locationtitle = "用户管理";
     public StringBuilder listsb = new StringBuilder();
