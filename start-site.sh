@@ -5,7 +5,7 @@
 set -e
 here=$(cd "$(dirname "$0")" && pwd)
 if [ "$1" = stop ]; then
-  for f in /tmp/backend-site-${2:-8080}/*.pid; do [ -f "$f" ] && kill "$(cat "$f")" 2>/dev/null; done
+  for f in fastcgi nginx-master; do kill "$(cat "/tmp/backend-site-${2:-8080}/$f.pid" 2>/dev/null)" 2>/dev/null || true; done
   exit 0
 fi
 site=$(cd "${1:-$here/web}" && pwd)
@@ -37,7 +37,7 @@ CONF
 export MONO_IOMAP=all
 fastcgi-mono-server4 /applications=/:"$site" /socket=tcp:127.0.0.1:$fcgi > "$run/fastcgi.log" 2>&1 &
 echo $! > "$run/fastcgi.pid"
-nginx -c "$run/nginx.conf" &
+nginx -c "$run/nginx.conf" > "$run/nginx.log" 2>&1 &
 echo $! > "$run/nginx-master.pid"
 for i in $(seq 100); do (exec 3<>/dev/tcp/127.0.0.1/$port) 2>/dev/null && break; sleep 0.2; done
 echo "site on http://127.0.0.1:$port/logon.aspx (pids $(cat "$run/fastcgi.pid") $(cat "$run/nginx-master.pid"))"

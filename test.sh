@@ -6,7 +6,7 @@ export MONO_IOMAP=all
 dotnet build Backend.sln -nologo -v q
 # The database stand-in for the tests: a fresh database on port 14330 (tests/Base.config).
 db=$(mktemp -d)/test.db
-dotnet stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll 14330 "$db" db/schema.sql &
+dotnet stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll 14330 "$db" db/schema.sql > /tmp/sqlserver-test.log 2>&1 &
 sql_pid=$!
 trap 'kill $sql_pid 2>/dev/null; ./start-site.sh stop 18080' EXIT
 for i in $(seq 50); do (exec 3<>/dev/tcp/127.0.0.1/14330) 2>/dev/null && break; sleep 0.2; done
@@ -15,9 +15,18 @@ site=$(mktemp -d)/web
 cp -r web "$site"
 sed -i 's/127.0.0.1,1433"/127.0.0.1,14330"/' "$site/Base.config"
 ./start-site.sh "$site" 18080
+# The SMG stand-in for the SGIP gateway tests; they type MO lines into its standard input ($SMG_INPUT).
+export SMG_INPUT=$(mktemp -u)
+mkfifo "$SMG_INPUT"
+exec 7<>"$SMG_INPUT"
+mono stubs/SMG/bin/Debug/net48/SMG.exe 18801 sgipsp sgippw 127.0.0.1:18802 smg smgpw <&7 > /tmp/smg-test.log 2>&1 &
+smg_pid=$!
+trap 'kill $sql_pid $smg_pid 2>/dev/null; ./start-site.sh stop 18080' EXIT
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
 set +e
-mono "$runner" tests/bin/Debug/net48/Tests.dll -noshadow | tee /tmp/xunit.out
+# The gateways read .\app.config from the folder they run in.
+cp tests/bin/Debug/net48/sgip.app.config tests/bin/Debug/net48/app.config
+(cd tests/bin/Debug/net48 && mono "$runner" Tests.dll -noshadow) | tee /tmp/xunit.out
 rc=${PIPESTATUS[0]}
 set -e
 line=$(grep -E "Total: [0-9]+" /tmp/xunit.out | tail -1)

@@ -66,7 +66,7 @@ namespace TalveLia.SMS.SGIP
         /// </summary>
         public void StartRun()
         {
-            if (_thread != null && _thread.ThreadState == ThreadState.Suspended)
+            if (_thread != null && IsSuspended())
             {
                 OnThreadState(ThreadState.Running);
                 _thread.Resume();
@@ -104,7 +104,7 @@ namespace TalveLia.SMS.SGIP
         {
             try
             {
-                if (_thread != null && _thread.IsAlive && _thread.ThreadState != ThreadState.Suspended)
+                if (_thread != null && _thread.IsAlive && !IsSuspended())
                 {
                     OnThreadState(ThreadState.Suspended);
                     _thread.Suspend();
@@ -118,7 +118,7 @@ namespace TalveLia.SMS.SGIP
         /// </summary>
         public virtual void Stop()
         {
-            if (_thread != null && _thread.ThreadState == ThreadState.Suspended)
+            if (_thread != null && IsSuspended())
             {
                 _thread.Resume();
             }
@@ -136,6 +136,14 @@ namespace TalveLia.SMS.SGIP
                 }
             }
             catch (Exception) { }
+        }
+
+        /// <summary>
+        /// 线程在等待中被挂起时状态为 SuspendRequested | WaitSleepJoin
+        /// </summary>
+        private bool IsSuspended()
+        {
+            return (_thread.ThreadState & (ThreadState.Suspended | ThreadState.SuspendRequested)) != 0;
         }
 
         public bool IsStop()

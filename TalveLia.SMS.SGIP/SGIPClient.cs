@@ -37,7 +37,12 @@ namespace TalveLia.SMS.SGIP
         /// </summary>
         public void Connect(string serverIP, int serverPort, string loginName, string password, uint srcNodeSequence, string corpId)
         {
-            Close();
+            // 先结束上一个连接的接收线程（挂起的先恢复），新连接才有自己的接收线程
+            Stop();
+            if (_thread != null && _thread.IsAlive)
+            {
+                _thread.Join(5000);
+            }
             _srcNodeSequence = srcNodeSequence;
             _corpId = corpId ?? "";
             TcpClient tc = new TcpClient();
@@ -63,18 +68,24 @@ namespace TalveLia.SMS.SGIP
                     }
                     _syncEvents.NewItemEvent.Set();
                 }
-                if (!_closing)
+                if (tc == _tcpClient)
                 {
                     _isConnected = false;
-                    OnError("SMG关闭了连接");
+                    if (!_closing)
+                    {
+                        OnError("SMG关闭了连接");
+                    }
                 }
             }
             catch (Exception ex)
             {
-                _isConnected = false;
-                if (!_closing)
+                if (tc == _tcpClient)
                 {
-                    OnError(ex.Message);
+                    _isConnected = false;
+                    if (!_closing)
+                    {
+                        OnError(ex.Message);
+                    }
                 }
             }
         }
@@ -163,6 +174,8 @@ namespace TalveLia.SMS.SGIP
         {
             try
             {
+                // SMG 应答后关闭连接，这不是错误
+                _closing = true;
                 Send(_tcpClient, Codec.Pack(SGIP_Command_Id.SGIP_UNBIND, _srcNodeSequence, MessageHeader.NowSequence(), (uint)sequenceId, new byte[0]));
                 OnMsg("发送SGIP_Unbind");
             }

@@ -19,12 +19,12 @@ namespace Tests
     /// </summary>
     public class DataTests
     {
-        static object Scalar(string sql, params object[] values)
+        internal static object Scalar(string sql, params object[] values)
         {
             return Database.ExecuteScalar(CommandType.Text, sql, Params(values));
         }
 
-        static void Exec(string sql, params object[] values)
+        internal static void Exec(string sql, params object[] values)
         {
             Database.ExecuteNonQuery(CommandType.Text, sql, Params(values));
         }
@@ -34,7 +34,7 @@ namespace Tests
             return values.Select((v, i) => Database.MakeInParam("@p" + i, v is int ? SqlDbType.Int : SqlDbType.NVarChar, 0, v)).ToArray();
         }
 
-        static string NewNumber()
+        internal static string NewNumber()
         {
             return "139" + new Random().Next(10000000, 99999999);
         }

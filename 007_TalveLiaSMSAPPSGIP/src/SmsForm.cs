@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using TalveLia.SMS.Entity;
-using TalveLia.SMS.Common;
-using TalveLia.SMS.Business;
+using Common;
+using TalveLia.SMS.BusinessFactory;
 
 namespace TalveLia.SMS.APPSGIP
 {

@@ -95,6 +95,7 @@ static class Program
                         Console.WriteLine("BIND {0} -> {1}", bind.LoginName, bound ? "ok" : "refused");
                         Write(tc, SGIP_Resp.Build(SGIP_Command_Id.SGIP_BIND_RESP, bound ? 0u : 1u, h.SrcNodeSequence, h.DateSequence, h.Sequence_Id));
                         if (!bound) return;
+                        ThreadPool.QueueUserWorkItem(_ => SendToSp(null, "BIND to SP listener"));
                         break;
                     case SGIP_Command_Id.SGIP_SUBMIT:
                         if (!bound) return;
@@ -163,7 +164,7 @@ static class Program
         }
     }
 
-    /// <summary>Sends over the link to the SP's listener, binding first when there is none.</summary>
+    /// <summary>Sends over the link to the SP's listener, binding first when there is none (a null packet only binds).</summary>
     static void SendToSp(byte[] packet, string what)
     {
         lock (SpLock)
@@ -184,6 +185,11 @@ static class Program
                             return;
                         }
                         _spLink = tc;
+                    }
+                    if (packet == null)
+                    {
+                        Console.WriteLine("{0} -> 0", what);
+                        return;
                     }
                     Write(_spLink, packet);
                     byte[] answer = Read(_spLink.GetStream());

@@ -96,20 +96,20 @@ namespace TalveLia.SMS.APPSGIP.MyThread
 
                 // Listeners get Running before the thread actually starts; a thread in any other
                 // state is left alone.
-                if (_thread.ThreadState == ThreadState.Unstarted)
+                if ((_thread.ThreadState & ThreadState.Unstarted) != 0)
                 {
                     OnThreadState(ThreadState.Running);
                     _thread.Start();
                     _syncEvents.NewItemEvent.Set();
                 }
-                else if (_thread.ThreadState == ThreadState.Suspended)
+                else if ((_thread.ThreadState & (ThreadState.Suspended | ThreadState.SuspendRequested)) != 0)
                 {
                     OnThreadState(ThreadState.Running);
                     // Thread.Resume is obsolete; it pairs with the Suspend call below.
                     _thread.Resume();
                     _syncEvents.NewItemEvent.Set();
                 }
-                else if (_thread.ThreadState == ThreadState.Stopped)
+                else if ((_thread.ThreadState & ThreadState.Stopped) != 0)
                 {
                     OnThreadState(ThreadState.Running);
                     // A stopped Thread cannot be restarted, so a new Thread object over the same
@@ -134,7 +134,7 @@ namespace TalveLia.SMS.APPSGIP.MyThread
         {
             try
             {
-                if (_thread != null && _thread.ThreadState != ThreadState.Stopped && _thread.ThreadState != ThreadState.Suspended)
+                if (_thread != null && (_thread.ThreadState & (ThreadState.Stopped | ThreadState.Suspended | ThreadState.SuspendRequested)) == 0)
                 {
                     OnThreadState(ThreadState.Suspended);
 
@@ -186,7 +186,7 @@ namespace TalveLia.SMS.APPSGIP.MyThread
         {
             // AbortRequested counts as stopped although the thread may still be running its
             // finally blocks.
-            if (_thread == null || _thread.ThreadState == ThreadState.Stopped || _thread.ThreadState == ThreadState.Aborted || _thread.ThreadState == ThreadState.AbortRequested)
+            if (_thread == null || (_thread.ThreadState & (ThreadState.Stopped | ThreadState.Aborted | ThreadState.AbortRequested)) != 0)
             {
                 return true;
             }
