@@ -162,9 +162,9 @@ namespace TalveLia.SMS.SGIP
         protected abstract void Close();
 
         /// <summary>
-        /// 读一个完整的数据包；连接关闭时返回 null
+        /// 读一个完整的数据包（前4字节为包长度，网络字节序）；连接关闭时返回 null
         /// </summary>
-        protected static byte[] ReadPacket(Stream stream)
+        protected static byte[] ReadPacket(Stream stream, int headerLength = MessageHeader.Length)
         {
             byte[] head = new byte[4];
             if (!ReadFully(stream, head, 0, 4))
@@ -172,9 +172,9 @@ namespace TalveLia.SMS.SGIP
                 return null;
             }
             uint length = Codec.ReadUInt(head, 0);
-            if (length < MessageHeader.Length || length > 100000)
+            if (length < headerLength || length > 100000)
             {
-                throw new IOException("SGIP消息长度错误：" + length);
+                throw new IOException("消息长度错误：" + length);
             }
             byte[] data = new byte[length];
             head.CopyTo(data, 0);

@@ -14,9 +14,7 @@ namespace TalveLia.SMS.SGIP
         private bool _closing;
         private uint _srcNodeSequence;
         private string _corpId = "";
-        // 长短信各段共用的参考号，按手机号码记录
-        private Dictionary<string, byte> _concatReference = new Dictionary<string, byte>();
-        private byte _nextReference;
+        private SmsContent _smsContent = new SmsContent();
 
         public SGIPClient(Queue<byte[]> receiveQueue, SyncEvents syncEvents)
             : base(receiveQueue, syncEvents)
@@ -110,46 +108,9 @@ namespace TalveLia.SMS.SGIP
 
         private byte[] BuildSubmit(string spNumber, string chargeNumber, string userNumber, string content, string linkId, uint seqId, string wapUrl, uint msgSum, uint msgSub)
         {
-            uint coding;
-            uint udhi = 0;
-            byte[] body;
-            if (!string.IsNullOrEmpty(wapUrl))
-            {
-                coding = 4;
-                udhi = 1;
-                body = Codec.WapPush(wapUrl, content);
-            }
-            else
-            {
-                body = Codec.EncodeText(content, out coding);
-                if (msgSum > 1)
-                {
-                    udhi = 1;
-                    byte[] udh = Codec.ConcatenationHeader(ConcatReference(userNumber, msgSub), msgSum, msgSub);
-                    byte[] part = new byte[udh.Length + body.Length];
-                    udh.CopyTo(part, 0);
-                    body.CopyTo(part, udh.Length);
-                    body = part;
-                }
-            }
+            uint coding, udhi;
+            byte[] body = _smsContent.Encode(userNumber, content, wapUrl, msgSum, msgSub, out coding, out udhi);
             return SGIP_Submit.Build(spNumber, chargeNumber, userNumber, _corpId, udhi, coding, body, linkId, _srcNodeSequence, seqId);
-        }
-
-        /// <summary>
-        /// 第一段取新的参考号，后续各段沿用同一号码上次的参考号
-        /// </summary>
-        private byte ConcatReference(string userNumber, uint msgSub)
-        {
-            lock (_concatReference)
-            {
-                byte reference;
-                if (msgSub <= 1 || !_concatReference.TryGetValue(userNumber, out reference))
-                {
-                    reference = ++_nextReference;
-                    _concatReference[userNumber] = reference;
-                }
-                return reference;
-            }
         }
 
         /// <summary>
