@@ -21,11 +21,15 @@ mkfifo "$SMG_INPUT"
 exec 7<>"$SMG_INPUT"
 mono stubs/SMG/bin/Debug/net48/SMG.exe 18801 sgipsp sgippw 127.0.0.1:18802 smg smgpw <&7 > /tmp/smg-test.log 2>&1 &
 smg_pid=$!
-trap 'kill $sql_pid $smg_pid 2>/dev/null; ./start-site.sh stop 18080' EXIT
+# The ISMG stand-in for the CMPP2 gateway tests ($ISMG_INPUT).
+export ISMG_INPUT=$(mktemp -u)
+mkfifo "$ISMG_INPUT"
+exec 8<>"$ISMG_INPUT"
+mono stubs/ISMG/bin/Debug/net48/ISMG.exe 17890 901234 cmppsecret <&8 > /tmp/ismg-test.log 2>&1 &
+ismg_pid=$!
+trap 'kill $sql_pid $smg_pid $ismg_pid 2>/dev/null; ./start-site.sh stop 18080' EXIT
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
 set +e
-# The gateways read .\app.config from the folder they run in.
-cp tests/bin/Debug/net48/sgip.app.config tests/bin/Debug/net48/app.config
 (cd tests/bin/Debug/net48 && mono "$runner" Tests.dll -noshadow) | tee /tmp/xunit.out
 rc=${PIPESTATUS[0]}
 set -e

@@ -49,7 +49,7 @@ namespace Tests
             var respEvents = new SyncEvents();
             var connectEvents = new SyncEvents();
             var exitEvents = new SyncEvents();
-            SysConf conf = SysConf.Instance;
+            SysConf conf = Settings.Load(() => SysConf.Instance, "sgip");
 
             _dbTest = new DBTestThread(exitEvents);
             Client = new SGIPClient(receiveQueue, sgipEvents);
@@ -114,6 +114,26 @@ namespace Tests
         {
             Stop();
             Wait.For(() => AllStopped, 15);
+        }
+    }
+
+    static class Settings
+    {
+        /// <summary>
+        /// A gateway reads .\app.config from the folder it runs in, once: its tests' settings are in a folder each.
+        /// </summary>
+        public static T Load<T>(Func<T> instance, string folder)
+        {
+            string cwd = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, folder));
+            try
+            {
+                return instance();
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(cwd);
+            }
         }
     }
 

@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Forms;
-using TalveLia.SMS.Common;
+using Common;
 
 namespace TalveLia.SMS.APPCMPP2
 {

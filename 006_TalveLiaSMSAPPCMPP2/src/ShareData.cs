@@ -66,10 +66,7 @@ namespace TalveLia.SMS.APPCMPP2
                 int t_ActiveSeq;
                 lock (_syncActiveSeqObject)
                 {
-                    // Post-increment: each read returns the current value and advances it, so two
-                    // reads give 0 then 1 from a fresh start; the setter resets the counter under
-                    // the same lock.
-                    t_ActiveSeq = _activeSeq++;
+                    t_ActiveSeq = _activeSeq;
                 }
                 return t_ActiveSeq;
             }

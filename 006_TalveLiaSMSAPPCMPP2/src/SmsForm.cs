@@ -8,7 +8,7 @@ using System.Windows.Forms;
 using TalveLia.SMS;
 using TalveLia.SMS.Entity;
 using TalveLia.SMS.BusinessFactory;
-using TalveLia.SMS.Common;
+using Common;
 using TalveLia.SMS.CMPP2;
 
 namespace TalveLia.SMS.APPCMPP2

@@ -275,6 +275,7 @@ namespace TalveLia.SMS.APPCMPP2.MyThread.CMPPThread
             if (spanTime < 1000)
             {
                 Thread.Sleep(1000 - spanTime);
+                _lastBatchTime = DateTime.Now;
             }
         }
     }

@@ -342,6 +342,7 @@ namespace TalveLia.SMS.APPSGIP.MyThread.SGIPThread
             {
                 // Keeps one batch per second: 400 ms elapsed gives a 600 ms sleep.
                 Thread.Sleep(1000 - _diffValue);
+                _lastBatchTime = DateTime.Now;
             }
         }
 
