@@ -199,15 +199,11 @@ namespace Tests
             _ismg = _listener.AcceptTcpClient();
             new Thread(() =>
             {
-                byte[] head = new byte[12];
                 try
                 {
-                    while (true)
+                    for (byte[] packet; (packet = Packets.Read(_ismg.GetStream())) != null;)
                     {
-                        for (int n = 0; n < 12;) n += _ismg.GetStream().Read(head, n, 12 - n);
-                        byte[] rest = new byte[Codec.ReadUInt(head, 0) - 12];
-                        for (int n = 0; n < rest.Length;) n += _ismg.GetStream().Read(rest, n, rest.Length - n);
-                        lock (_received) _received.Add(new KeyValuePair<uint, DateTime>(Codec.ReadUInt(head, 4), DateTime.Now));
+                        lock (_received) _received.Add(new KeyValuePair<uint, DateTime>(Codec.ReadUInt(packet, 4), DateTime.Now));
                     }
                 }
                 catch (Exception) { }

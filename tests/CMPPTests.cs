@@ -14,16 +14,6 @@ namespace Tests
     /// </summary>
     public class CMPPTests
     {
-        static byte[] Read(NetworkStream stream)
-        {
-            byte[] head = new byte[4];
-            for (int n = 0; n < 4;) n += stream.Read(head, n, 4 - n);
-            byte[] data = new byte[Codec.ReadUInt(head, 0)];
-            head.CopyTo(data, 0);
-            for (int n = 4; n < data.Length;) n += stream.Read(data, n, data.Length - n);
-            return data;
-        }
-
         [Fact]
         public void AuthenticatorIsMd5OfAccountZerosSecretAndTimestamp()
         {
@@ -80,12 +70,12 @@ namespace Tests
             using (TcpClient ismg = listener.AcceptTcpClient())
             {
                 NetworkStream stream = ismg.GetStream();
-                Assert.Equal("901234", new CMPP_CONNECT(Read(stream)).Source_Addr);
+                Assert.Equal("901234", new CMPP_CONNECT(Packets.Read(stream)).Source_Addr);
 
                 client.Submit(0, "13900000000", "第一段", 51, "HELP", "01", "000010", "10661234", "", 2, 1);
                 client.Submit(0, "13900000000", "second", 52, "HELP", "01", "000010", "10661234", "", 2, 2);
-                var first = new CMPP_SUBMIT(Read(stream));
-                var second = new CMPP_SUBMIT(Read(stream));
+                var first = new CMPP_SUBMIT(Packets.Read(stream));
+                var second = new CMPP_SUBMIT(Packets.Read(stream));
 
                 Assert.Equal(51u, first.Header.Sequence_Id);
                 Assert.Equal(new uint[] { 2, 1, 1, 1, 8 }, new[] { first.Pk_total, first.Pk_number, first.Registered_Delivery, first.TP_udhi, first.Msg_Fmt });

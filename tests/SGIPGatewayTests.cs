@@ -221,19 +221,14 @@ namespace Tests
             var client = new SGIPClient(new Queue<byte[]>(), new SyncEvents());
             client.Connect("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port, "sp", "pw", 1, "");
             TcpClient smg = listener.AcceptTcpClient();
-            smg.ReceiveTimeout = 6000;
             var received = new List<uint>();
             var reader = new Thread(() =>
             {
-                byte[] head = new byte[20];
                 try
                 {
-                    while (true)
+                    for (byte[] packet; (packet = Packets.Read(smg.GetStream())) != null;)
                     {
-                        for (int n = 0; n < 20;) n += smg.GetStream().Read(head, n, 20 - n);
-                        byte[] rest = new byte[Codec.ReadUInt(head, 0) - 20];
-                        for (int n = 0; n < rest.Length;) n += smg.GetStream().Read(rest, n, rest.Length - n);
-                        if (Codec.ReadUInt(head, 4) == SGIP_Command_Id.SGIP_SUBMIT) lock (received) received.Add(Codec.ReadUInt(head, 16));
+                        if (Codec.ReadUInt(packet, 4) == SGIP_Command_Id.SGIP_SUBMIT) lock (received) received.Add(Codec.ReadUInt(packet, 16));
                     }
                 }
                 catch (Exception) { }

@@ -13,16 +13,6 @@ namespace Tests
     /// </summary>
     public class SGIPTests
     {
-        static byte[] Read(NetworkStream stream)
-        {
-            byte[] head = new byte[4];
-            for (int n = 0; n < 4;) n += stream.Read(head, n, 4 - n);
-            byte[] data = new byte[Codec.ReadUInt(head, 0)];
-            head.CopyTo(data, 0);
-            for (int n = 4; n < data.Length;) n += stream.Read(data, n, data.Length - n);
-            return data;
-        }
-
         [Fact]
         public void HeaderAndSequenceNumbersRoundTrip()
         {
@@ -76,15 +66,15 @@ namespace Tests
             using (TcpClient smg = listener.AcceptTcpClient())
             {
                 NetworkStream stream = smg.GetStream();
-                var bind = new SGIP_Bind(Read(stream));
+                var bind = new SGIP_Bind(Packets.Read(stream));
                 Assert.Equal(new object[] { 1u, "sp", "pw" }, new object[] { bind.LoginType, bind.LoginName, bind.LoginPassword });
 
                 client.Submit("10661234", "", "13900000000", "第一段", "", 41, "", 2, 1);
                 client.Submit("10661234", "", "13900000000", "second", "", 42, "", 2, 2);
                 client.Submit("10661234", "", "13900000000", "plain", "", 43, "", 1, 1);
                 client.Submit("10661234", "", "13900000000", "新闻", "", 44, "http://wap.example/a", 1, 1);
-                SGIP_Submit first = new SGIP_Submit(Read(stream)), second = new SGIP_Submit(Read(stream));
-                SGIP_Submit plain = new SGIP_Submit(Read(stream)), wap = new SGIP_Submit(Read(stream));
+                SGIP_Submit first = new SGIP_Submit(Packets.Read(stream)), second = new SGIP_Submit(Packets.Read(stream));
+                SGIP_Submit plain = new SGIP_Submit(Packets.Read(stream)), wap = new SGIP_Submit(Packets.Read(stream));
 
                 Assert.Equal(41u, first.Header.Sequence_Id);
                 Assert.Equal(3000012345u, first.Header.SrcNodeSequence);

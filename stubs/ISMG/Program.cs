@@ -51,40 +51,13 @@ static class Program
         return (ulong)Interlocked.Increment(ref _msgId);
     }
 
-    static byte[] Read(NetworkStream stream)
-    {
-        byte[] head = new byte[4];
-        if (!ReadFully(stream, head)) return null;
-        byte[] data = new byte[Codec.ReadUInt(head, 0)];
-        head.CopyTo(data, 0);
-        byte[] rest = new byte[data.Length - 4];
-        if (!ReadFully(stream, rest)) return null;
-        rest.CopyTo(data, 4);
-        return data;
-    }
-
-    static bool ReadFully(NetworkStream stream, byte[] buffer)
-    {
-        for (int read = 0, n; read < buffer.Length; read += n)
-        {
-            n = stream.Read(buffer, read, buffer.Length - read);
-            if (n <= 0) return false;
-        }
-        return true;
-    }
-
-    static void Write(TcpClient tc, byte[] data)
-    {
-        lock (tc) tc.GetStream().Write(data, 0, data.Length);
-    }
-
     static void Serve(TcpClient tc)
     {
         bool connected = false;
         try
         {
             byte[] data;
-            while ((data = Read(tc.GetStream())) != null)
+            while ((data = Packets.Read(tc.GetStream())) != null)
             {
                 MessageHeader h = new MessageHeader(data);
                 switch (h.Command_Id)
@@ -94,7 +67,7 @@ static class Program
                         byte[] expected = CMPP_CONNECT.Authenticator(_account, _secret, connect.Timestamp);
                         uint status = connect.Source_Addr != _account ? 2u : expected.SequenceEqual(connect.AuthenticatorSource) ? 0u : 3u;
                         Console.WriteLine("CONNECT {0} -> {1}", connect.Source_Addr, status);
-                        Write(tc, CMPP_CONNECT_RESP.Build(status, connect.AuthenticatorSource, _secret, h.Sequence_Id));
+                        Packets.Write(tc, CMPP_CONNECT_RESP.Build(status, connect.AuthenticatorSource, _secret, h.Sequence_Id));
                         if (status != 0) return;
                         connected = true;
                         _sp = tc;
@@ -105,14 +78,14 @@ static class Program
                         break;
                     case CMPP_Command_Id.CMPP_ACTIVE_TEST:
                         Console.WriteLine("ACTIVE_TEST {0}", h.Sequence_Id);
-                        Write(tc, MessageHeader.Pack(CMPP_Command_Id.CMPP_ACTIVE_TEST_RESP, h.Sequence_Id, new byte[1]));
+                        Packets.Write(tc, MessageHeader.Pack(CMPP_Command_Id.CMPP_ACTIVE_TEST_RESP, h.Sequence_Id, new byte[1]));
                         break;
                     case CMPP_Command_Id.CMPP_DELIVER_RESP:
                         Console.WriteLine("DELIVER_RESP {0} -> {1}", MessageHeader.ReadMsgId(data, 12), data[20]);
                         break;
                     case CMPP_Command_Id.CMPP_TERMINATE:
                         Console.WriteLine("TERMINATE");
-                        Write(tc, MessageHeader.Pack(CMPP_Command_Id.CMPP_TERMINATE_RESP, h.Sequence_Id, new byte[0]));
+                        Packets.Write(tc, MessageHeader.Pack(CMPP_Command_Id.CMPP_TERMINATE_RESP, h.Sequence_Id, new byte[0]));
                         return;
                     case CMPP_Command_Id.CMPP_TERMINATE_RESP:
                         return;
@@ -150,11 +123,11 @@ static class Program
         }
         Console.WriteLine("SUBMIT {0} from {1} to {2} service {3}: {4} -> {5} Msg_Id {6}", h.Sequence_Id, submit.Src_Id, dest,
             submit.Service_Id, text, ok ? 0 : 1, msgId);
-        Write(tc, CMPP_SUBMIT_RESP.Build(msgId, ok ? 0u : 1u, h.Sequence_Id));
+        Packets.Write(tc, CMPP_SUBMIT_RESP.Build(msgId, ok ? 0u : 1u, h.Sequence_Id));
         if (ok && submit.Registered_Delivery == 1)
         {
             string now = DateTime.Now.ToString("yyMMddHHmm");
-            Write(tc, CMPP_DELIVER.BuildReport(NextMsgId(), msgId, submit.Src_Id, "DELIVRD", now, now, dest, NextSequence(), NextSequence()));
+            Packets.Write(tc, CMPP_DELIVER.BuildReport(NextMsgId(), msgId, submit.Src_Id, "DELIVRD", now, now, dest, NextSequence(), NextSequence()));
             Console.WriteLine("REPORT {0} DELIVRD", msgId);
         }
     }
@@ -174,7 +147,7 @@ static class Program
                     Console.WriteLine("no SP connected");
                     continue;
                 }
-                Write(sp, CMPP_DELIVER.Build(NextMsgId(), parts[2], "", parts[1], parts[3], NextSequence()));
+                Packets.Write(sp, CMPP_DELIVER.Build(NextMsgId(), parts[2], "", parts[1], parts[3], NextSequence()));
                 Console.WriteLine("DELIVER {0} -> {1}: {2}", parts[1], parts[2], parts[3]);
             }
             else if (line.Trim().Length > 0)

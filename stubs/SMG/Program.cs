@@ -50,33 +50,6 @@ static class Program
         return (uint)Interlocked.Increment(ref _sequence);
     }
 
-    static byte[] Read(NetworkStream stream)
-    {
-        byte[] head = new byte[4];
-        if (!ReadFully(stream, head)) return null;
-        byte[] data = new byte[Codec.ReadUInt(head, 0)];
-        head.CopyTo(data, 0);
-        byte[] rest = new byte[data.Length - 4];
-        if (!ReadFully(stream, rest)) return null;
-        rest.CopyTo(data, 4);
-        return data;
-    }
-
-    static bool ReadFully(NetworkStream stream, byte[] buffer)
-    {
-        for (int read = 0, n; read < buffer.Length; read += n)
-        {
-            n = stream.Read(buffer, read, buffer.Length - read);
-            if (n <= 0) return false;
-        }
-        return true;
-    }
-
-    static void Write(TcpClient tc, byte[] data)
-    {
-        lock (tc) tc.GetStream().Write(data, 0, data.Length);
-    }
-
     /// <summary>The SP's own link: BIND, SUBMIT, UNBIND.</summary>
     static void ServeSp(TcpClient tc)
     {
@@ -84,7 +57,7 @@ static class Program
         {
             byte[] data;
             bool bound = false;
-            while ((data = Read(tc.GetStream())) != null)
+            while ((data = Packets.Read(tc.GetStream())) != null)
             {
                 MessageHeader h = new MessageHeader(data);
                 switch (h.Command_Id)
@@ -93,7 +66,7 @@ static class Program
                         SGIP_Bind bind = new SGIP_Bind(data);
                         bound = bind.LoginName == _account && bind.LoginPassword == _password;
                         Console.WriteLine("BIND {0} -> {1}", bind.LoginName, bound ? "ok" : "refused");
-                        Write(tc, SGIP_Resp.Build(SGIP_Command_Id.SGIP_BIND_RESP, bound ? 0u : 1u, h.SrcNodeSequence, h.DateSequence, h.Sequence_Id));
+                        Packets.Write(tc, SGIP_Resp.Build(SGIP_Command_Id.SGIP_BIND_RESP, bound ? 0u : 1u, h.SrcNodeSequence, h.DateSequence, h.Sequence_Id));
                         if (!bound) return;
                         ThreadPool.QueueUserWorkItem(_ => SendToSp(null, "BIND to SP listener"));
                         break;
@@ -103,7 +76,7 @@ static class Program
                         break;
                     case SGIP_Command_Id.SGIP_UNBIND:
                         Console.WriteLine("UNBIND");
-                        Write(tc, Codec.Pack(SGIP_Command_Id.SGIP_UNBIND_RESP, h.SrcNodeSequence, h.DateSequence, h.Sequence_Id, new byte[0]));
+                        Packets.Write(tc, Codec.Pack(SGIP_Command_Id.SGIP_UNBIND_RESP, h.SrcNodeSequence, h.DateSequence, h.Sequence_Id, new byte[0]));
                         return;
                     case SGIP_Command_Id.SGIP_UNBIND_RESP:
                         return;
@@ -139,7 +112,7 @@ static class Program
         }
         Console.WriteLine("SUBMIT {0}.{1}.{2} from {3} to {4}: {5} -> {6}", h.SrcNodeSequence, h.DateSequence, h.Sequence_Id,
             submit.SPNumber, user, text, ok ? "0" : "5");
-        Write(tc, SGIP_Resp.Build(SGIP_Command_Id.SGIP_SUBMIT_RESP, ok ? 0u : 5u, h.SrcNodeSequence, h.DateSequence, h.Sequence_Id));
+        Packets.Write(tc, SGIP_Resp.Build(SGIP_Command_Id.SGIP_SUBMIT_RESP, ok ? 0u : 5u, h.SrcNodeSequence, h.DateSequence, h.Sequence_Id));
         if (ok)
         {
             SendToSp(SGIP_Report.Build(h, user, 0, 0, Node, NextSequence()), "REPORT " + h.SrcNodeSequence + "." + h.DateSequence + "." + h.Sequence_Id);
@@ -176,8 +149,8 @@ static class Program
                     if (_spLink == null)
                     {
                         var tc = new TcpClient(_spHost, _spPort);
-                        Write(tc, SGIP_Bind.Build(2, _spAccount, _spPassword, Node, NextSequence()));
-                        byte[] resp = Read(tc.GetStream());
+                        Packets.Write(tc, SGIP_Bind.Build(2, _spAccount, _spPassword, Node, NextSequence()));
+                        byte[] resp = Packets.Read(tc.GetStream());
                         if (resp == null || new SGIP_Resp(resp).Result != 0)
                         {
                             Console.WriteLine("BIND to SP listener refused");
@@ -191,8 +164,8 @@ static class Program
                         Console.WriteLine("{0} -> 0", what);
                         return;
                     }
-                    Write(_spLink, packet);
-                    byte[] answer = Read(_spLink.GetStream());
+                    Packets.Write(_spLink, packet);
+                    byte[] answer = Packets.Read(_spLink.GetStream());
                     if (answer == null) throw new IOException("closed");
                     Console.WriteLine("{0} -> {1}", what, new SGIP_Resp(answer).Result);
                     return;
