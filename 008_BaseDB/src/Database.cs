@@ -48,54 +48,43 @@ namespace BaseDB
             return param;
         }
 
-        public static int ExecuteNonQuery(CommandType cmdType, string cmdText, params SqlParameter[] commandParameters)
+        /// <summary>
+        /// 在新连接上执行命令；执行后清除参数，使同一组参数可以再用于下一条命令
+        /// </summary>
+        private static T Execute<T>(CommandType cmdType, string cmdText, SqlParameter[] commandParameters, Func<SqlCommand, T> run)
         {
             using (SqlConnection conn = OpenConnection())
             using (SqlCommand cmd = MakeCommand(conn, cmdType, cmdText, commandParameters))
             {
                 try
                 {
-                    return cmd.ExecuteNonQuery();
+                    return run(cmd);
                 }
                 finally
                 {
                     cmd.Parameters.Clear();
                 }
             }
+        }
+
+        public static int ExecuteNonQuery(CommandType cmdType, string cmdText, params SqlParameter[] commandParameters)
+        {
+            return Execute(cmdType, cmdText, commandParameters, cmd => cmd.ExecuteNonQuery());
         }
 
         public static object ExecuteScalar(CommandType cmdType, string cmdText, params SqlParameter[] commandParameters)
         {
-            using (SqlConnection conn = OpenConnection())
-            using (SqlCommand cmd = MakeCommand(conn, cmdType, cmdText, commandParameters))
-            {
-                try
-                {
-                    return cmd.ExecuteScalar();
-                }
-                finally
-                {
-                    cmd.Parameters.Clear();
-                }
-            }
+            return Execute(cmdType, cmdText, commandParameters, cmd => cmd.ExecuteScalar());
         }
 
         public static DataSet ExecuteDataset(CommandType cmdType, string cmdText, params SqlParameter[] commandParameters)
         {
-            using (SqlConnection conn = OpenConnection())
-            using (SqlCommand cmd = MakeCommand(conn, cmdType, cmdText, commandParameters))
+            return Execute(cmdType, cmdText, commandParameters, cmd =>
             {
-                try
-                {
-                    DataSet ds = new DataSet();
-                    new SqlDataAdapter(cmd).Fill(ds);
-                    return ds;
-                }
-                finally
-                {
-                    cmd.Parameters.Clear();
-                }
-            }
+                DataSet ds = new DataSet();
+                new SqlDataAdapter(cmd).Fill(ds);
+                return ds;
+            });
         }
 
         /// <summary>
