@@ -80,23 +80,16 @@ namespace TalveLia.SMS.SGIP
     /// </summary>
     public class MessageEventArgs : EventArgs
     {
-        private byte[] _data;
         private MessageHeader _header;
 
         public MessageEventArgs(byte[] data)
         {
-            _data = data;
             _header = new MessageHeader(data);
         }
 
         public MessageHeader Header
         {
             get { return _header; }
-        }
-
-        public byte[] Data
-        {
-            get { return _data; }
         }
     }
 
