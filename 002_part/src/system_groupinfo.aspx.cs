@@ -99,10 +99,9 @@ public partial class system_groupInfo : AdminPageBase
     private void GetModuleList(Workgroup wgedit)
     {
         modulelist = ModuleBusiness.GetEntityList( 100,1 );
-        int num = 0;
         foreach (ModuleInfo module in modulelist)
         {
-            if (wgedit.Wg_Priority.Substring(num, 1) == "1")
+            if (wgedit.Wg_Priority.Substring(module.Bit - 1, 1) == "1")
             {
                 listsb.AppendLine("<label style=\"width: 160px;\" id=\"label"
                     + module.Id
@@ -126,7 +125,6 @@ public partial class system_groupInfo : AdminPageBase
                     + module.Name   
                     +"</label>");
             }
-            num++;
         }
     }
 }

@@ -13,7 +13,7 @@ using Business;
 using Entities;
 using Common;
 
-public partial class system_userList : PageBase
+public partial class system_userList : AdminPageBase
 {
     public string locationtitle = "用户列表";
     public StringBuilder listsb = new StringBuilder();

@@ -50,9 +50,8 @@ public class scrollmenu_menu : Business.AdminPageBase, System.Web.SessionState.I
         if (!IsPostBack)
         {
             // Each character of the trimmed priority string is one flag; position i (1-based) maps
-            // to module ID i padded to three digits, e.g. position 7 → "007". The last 80
-            // characters are never scanned, so a string of 80 characters or fewer adds no links.
-            for (int i = 1; i <= priority.Trim().Length - 80; i++)
+            // to module ID i padded to three digits, e.g. position 7 → "007".
+            for (int i = 1; i <= priority.Trim().Length; i++)
             {
 
                 // A non-digit or unparsable character falls back to 0, so only an exact "1" grants

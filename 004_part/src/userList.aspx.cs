@@ -187,12 +187,11 @@ public partial class system_userInfo : AdminPageBase
     private void GetModuleList(Workgroup wgedit)
     {
         modulelist = ModuleBusiness.GetEntityList(100, 1);
-        int counter = 0;
         foreach (ModuleInfo module in modulelist)
         {
             if (wgedit != null)
             {
-                if (wgedit.Wg_Priority.Substring(counter, 1) == "1")
+                if (wgedit.Wg_Priority.Substring(module.Bit - 1, 1) == "1")
                 {
                     listsb.AppendLine("<label style=\"width: 160px;\" id=\"label" + module.Id + "\"><input type=\"checkbox\"  name=\"mprBit\"  id=\"mprBit\" value=\"" +
           module.Bit + "\" checked=\"checked\">" + module.Name + "</label>");
@@ -207,7 +206,7 @@ public partial class system_userInfo : AdminPageBase
             }
             else
             {
-                if (uf.Priority.Substring(counter, 1) == "1")
+                if (uf.Priority.Substring(module.Bit - 1, 1) == "1")
                 {
                     listsb.AppendLine("<label style=\"width: 160px;\" id=\"label" + module.Id + "\"><input type=\"checkbox\"  name=\"mprBit\"  id=\"mprBit\" value=\"" +
         module.Bit + "\" checked=\"checked\">" + module.Name + "</label>");
@@ -219,8 +218,6 @@ public partial class system_userInfo : AdminPageBase
 
                 }
             }
-
-            counter++;
         }
     }
 }
