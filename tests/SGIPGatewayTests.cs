@@ -65,7 +65,7 @@ namespace Tests
                 new MOInfoThread(moinfoEvents, moinfoQueue),
                 new ReportThread(reportEvents, reportQueue),
                 new SubmitRespThread(Client, respEvents, windowLock, window, windowEvents, okQueue, okEvents, respQueue),
-                new SubmitThread(Client, submitEvents, submitQueue, windowLock, window, windowEvents, connectEvents, 1, conf.SlidingWindowSize, conf.ReSubmitInterval, conf.FeeMobile),
+                new SubmitThread(Client, submitEvents, submitQueue, windowLock, window, windowEvents, connectEvents, conf.MTLimit, conf.SlidingWindowSize, conf.ReSubmitInterval, conf.FeeMobile),
                 new GetMTWaitThread(exitEvents, submitQueue, submitEvents, conf.ProgramID),
                 new SubmitOKThread(okEvents, submitQueue, okQueue),
             };

@@ -1051,7 +1051,7 @@ namespace TalveLia.SMS.APPSGIP
             // _slidingWindowDic and its lock object are handed to both this thread and
             // SubmitThread, so both must use the same lock.
             _submitRespThread = new SubmitRespThread(_sgipClient, _submitRespEvents, _syncSlidingWindowDicObject, _slidingWindowDic, _slidingWindowEvents, _submitOKQueue, _submitOKEvents, _submitRespQueue);
-            _submitThread = new SubmitThread(_sgipClient, _submitEvents, _submitQueue, _syncSlidingWindowDicObject, _slidingWindowDic, _slidingWindowEvents, _connectEvents, 1, SysConf.Instance.SlidingWindowSize, SysConf.Instance.ReSubmitInterval, SysConf.Instance.FeeMobile);
+            _submitThread = new SubmitThread(_sgipClient, _submitEvents, _submitQueue, _syncSlidingWindowDicObject, _slidingWindowDic, _slidingWindowEvents, _connectEvents, SysConf.Instance.MTLimit, SysConf.Instance.SlidingWindowSize, SysConf.Instance.ReSubmitInterval, SysConf.Instance.FeeMobile);
 
             // _submitQueue is shared by GetMTWaitThread, SubmitThread, SubmitOKThread and SmsForm.
             _getMTWaitThread = new GetMTWaitThread(_exitEvents, _submitQueue, _submitEvents, SysConf.Instance.ProgramID);
