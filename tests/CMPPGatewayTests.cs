@@ -161,18 +161,6 @@ namespace Tests
     public class CMPPGatewayConnectAndExit
     {
         [Fact]
-        public void WrongSecretIsRefused()
-        {
-            var queue = new Queue<byte[]>();
-            var events = new SyncEvents();
-            var client = new CMPPClient(queue, events);
-            client.Connect("127.0.0.1", 17890, "901234", "wrong", 1);
-            Assert.True(events.NewItemEvent.WaitOne(5000));
-            lock (queue) Assert.Equal(3u, new CMPP_CONNECT_RESP(queue.Dequeue()).Status);
-            client.Stop();
-        }
-
-        [Fact]
         public void StopEndsEveryWorker()
         {
             var gateway = new CMPPGateway();

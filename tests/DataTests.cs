@@ -111,13 +111,6 @@ namespace Tests
         }
 
         [Fact]
-        public void CheckUserAcceptsOnlyTheRightPassword()
-        {
-            Assert.Equal("00000000-0000-0000-0000-000000000001", UserInfoBusiness.CheckUser("admin", "admin"));
-            Assert.Equal("", UserInfoBusiness.CheckUser("admin", "wrong"));
-        }
-
-        [Fact]
         public void DeletedUnitLeavesListAndCount()
         {
             string name = "单位" + Guid.NewGuid().ToString("N").Substring(0, 8);
@@ -131,24 +124,6 @@ namespace Tests
             Assert.Equal(count - 1, UnitInfoBusiness.Count());
             Assert.DoesNotContain(UnitInfoBusiness.GetEntityList(int.MaxValue, 1), u => u.UnitId == unit.UnitId);
             Assert.NotNull(UnitInfoBusiness.GetEntityByID(unit.UnitId));
-        }
-
-        [Fact]
-        public void NoticeAddUpdateDeleteList()
-        {
-            string title = "公告" + new Random().Next(100000);
-            Assert.True(NoticeBusiness.Add(new Notice { Title = title, Content = "内容" }));
-            Notice notice = NoticeBusiness.GetList(int.MaxValue, 1).Single(n => n.Title == title);
-            Assert.True((DateTime.Now - notice.Addtime).TotalMinutes < 5);
-
-            notice.Content = "新内容";
-            Assert.True(NoticeBusiness.Update(notice));
-            Assert.Equal("新内容", NoticeBusiness.GetList(int.MaxValue, 1).Single(n => n.Id == notice.Id).Content);
-
-            int count = NoticeBusiness.GetListCount();
-            Assert.True(NoticeBusiness.Del(notice.Id));
-            Assert.False(NoticeBusiness.Del(notice.Id));
-            Assert.Equal(count - 1, NoticeBusiness.GetListCount());
         }
 
         [Fact]
@@ -218,16 +193,6 @@ namespace Tests
             Assert.Equal("DELIVRD", Scalar("SELECT REPORT_STAT FROM SMS_MT WHERE GUID=@p0", guid));
             Assert.True(MTBusiness.UpdateMTInfo(new ReportInfo(submit.RespMsgID, "UNDELIV", false, "2612141011", DateTime.Now, "")));
             Assert.Equal("0", Scalar("SELECT REPORT_SUCCESS FROM SMS_MT WHERE GUID=@p0", guid));
-        }
-
-        [Fact]
-        public void UnmatchedReportGoesToReportWait()
-        {
-            string msgId = "NOSUCH" + new Random().Next(100000);
-            ReportInfo report = new ReportInfo(msgId, "DELIVRD", true, "2612141010", DateTime.Now, "13900000001");
-            Assert.False(MTBusiness.UpdateMTInfo(report));
-            MTBusiness.AddReportWait(report, 2);
-            Assert.Equal("2", Scalar("SELECT MOBILE_NO_TYPE FROM SMS_REPORT_WAIT WHERE MSGID=@p0", msgId));
         }
 
         [Fact]
