@@ -52,8 +52,8 @@ public partial class system_userList : AdminPageBase
             listsb.AppendLine("  <td align=\"center\"><input type=\"checkbox\" name=\"id\" id=\"id\" value=\"" + user.UUID + "\" /></td>");
             listsb.AppendLine("<td>" + num.ToString() + "</td>");
             ++num;
-            listsb.AppendLine("<td><a href=\"javascript:document.location.href='userInfo.aspx?method=edit&key=" + user.UUID + "' \" >" + user.LoginId + "</a></td>");
-            listsb.AppendLine("<td>" + user.UserName + "</td>");
+            listsb.AppendLine("<td><a href=\"javascript:document.location.href='userInfo.aspx?method=edit&key=" + user.UUID + "' \" >" + HttpUtility.HtmlEncode(user.LoginId) + "</a></td>");
+            listsb.AppendLine("<td>" + HttpUtility.HtmlEncode(user.UserName) + "</td>");
             listsb.AppendLine("<td></td>");
             if (user.Wg_UUID > 0)
             {
