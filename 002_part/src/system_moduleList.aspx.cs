@@ -27,7 +27,7 @@ public partial class system_moduleList : AdminPageBase
         if (!IsPostBack)
         {
             string method = DNTRequest.GetString("method");
-            if (method == "del")
+            if (method == "del" && DNTRequest.IsPost())
                 this.DelList();
             else if (method == "save" && DNTRequest.IsPost())
                 this.Save();

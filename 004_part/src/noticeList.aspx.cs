@@ -23,7 +23,7 @@ public partial class system_noticeList : AdminPageBase
         if (!IsPostBack)
         {
             string method = DNTRequest.GetString("method");
-            if (method == "del")
+            if (method == "del" && DNTRequest.IsPost())
             {
                 DelList();
                 return;

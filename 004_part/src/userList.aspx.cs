@@ -107,13 +107,13 @@ public partial class system_userInfo : AdminPageBase
         else
         {
             UserInfoBusiness.UpdateUser(uf);
-            Response.Write("<script>if(confirm(\"更新成功，要返回列表吗？\")){ window.location.href='userList.aspx'} else{window.location.href='?method=edit&key=" + uf.UUID + "';}</script>");
+            Response.Write("<script>if(confirm(\"更新成功，要返回列表吗？\")){ window.location.href='userList.aspx'} else{window.location.href='?method=edit&key=" + HttpUtility.UrlEncode(uf.UUID) + "';}</script>");
         }
     }
 
     private void Edit()
     {
-        uf = UserInfoBusiness.GetEntityByID(DNTRequest.GetString("key"));
+        uf = UserInfoBusiness.GetEntityByID(DNTRequest.GetString("key")) ?? uf;
         wg = WorkGroupBusiness.GetEntityByID(uf.Wg_UUID);
         InitData();
     }
