@@ -31,14 +31,9 @@ namespace TalveLia.SMS.APPCMPP2
                 finally
                 {
 
-                    // Runs even after an error, forcing every process with this executable's file
-                    // name to end, including other copies started from the same name.
-                    string exeName =
-                          System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName;
-                    // Keeps only the file name after the last backslash, since taskkill /im
-                    // matches by image name.
-                    string[] tempstr = exeName.Split(new[] {'\\'});
-                    RunCmd("taskkill /im \"" + tempstr[tempstr.Length - 1] + "\" /f ");
+                    // Runs even after an error, forcing this process to end by its id; other copies
+                    // of the program keep running.
+                    RunCmd("taskkill /pid " + System.Diagnostics.Process.GetCurrentProcess().Id + " /f ");
                 }
                
             

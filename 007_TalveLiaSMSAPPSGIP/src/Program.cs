@@ -5,8 +5,8 @@ using Common;
 namespace TalveLia.SMS.APPSGIP
 {
     /// <summary>
-    /// Entry class; whatever way the form loop ends, the finally block force-kills every process
-    /// sharing this executable's image name.
+    /// Entry class; whatever way the form loop ends, the finally block force-kills this process by
+    /// its id.
     /// </summary>
     static class Program
     {
@@ -35,10 +35,7 @@ namespace TalveLia.SMS.APPSGIP
 
                 // Runs even after a normal close, so worker threads left in the background cannot
                 // keep the process alive.
-                string currentProcessName = Process.GetCurrentProcess().MainModule.FileName;
-                string[] arr = currentProcessName.Split('\\');
-                // The image name is the last backslash-separated segment of the full module path.
-                RunCmd("taskkill /im " + arr[arr.Length-1] + " /f ");
+                RunCmd("taskkill /pid " + Process.GetCurrentProcess().Id + " /f ");
             }
         }
 

@@ -210,6 +210,11 @@ namespace TalveLia.SMS.APPCMPP2.MyThread.CMPPThread
                 
                 foreach(var submit in submitList )
                 {
+                    // An entry whose response came in since the copy is not sent again.
+                    lock (_syncSlidingWindowDicObject)
+                    {
+                        if (!_slidingWindowDic.ContainsKey((ulong)submit.SeqID)) continue;
+                    }
                     if (!CMPPSubmit(submit))
                     {
                         return;

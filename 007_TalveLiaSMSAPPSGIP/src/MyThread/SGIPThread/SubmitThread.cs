@@ -267,6 +267,11 @@ namespace TalveLia.SMS.APPSGIP.MyThread.SGIPThread
 
                 foreach (SubmitInfo submitInfo in submitList)
                 {
+                    // An entry whose response came in since the copy is not sent again.
+                    lock (_syncSlidingWindowDicObject)
+                    {
+                        if (!_slidingWindowDic.ContainsKey((ulong)submitInfo.SeqID)) continue;
+                    }
                     if (!SGIPSubmit(submitInfo))
                     {
                         return;
