@@ -257,6 +257,31 @@ namespace Tests
         }
 
         [Fact]
+        public void SubmitThreadEndsOnExitWhileTheLinkIsDown()
+        {
+            var queue = new Queue<SubmitInfo>();
+            queue.Enqueue(new SubmitInfo(Wait(DataTests.NewNumber()), 301, 1));
+            var submitEvents = new SyncEvents();
+            var thread = new SubmitThread(new SGIPClient(new Queue<byte[]>(), new SyncEvents()), submitEvents, queue, new object(),
+                new Dictionary<ulong, SubmitInfo>(), new SyncEvents(), new SyncEvents(), 100, 2, 1, "");
+            thread.StartRun();
+            Thread.Sleep(500);
+            submitEvents.ExitThreadEvent.Set();
+            Assert.True(Tests.Wait.For(() => thread.IsStop(), 5));
+        }
+
+        [Fact]
+        public void StopEndsAWorkerSuspendedWhileWaiting()
+        {
+            var thread = new ReportThread(new SyncEvents(), new Queue<ReportInfo>());
+            thread.StartRun();
+            Thread.Sleep(500);
+            thread.Suspend();
+            thread.Stop();
+            Assert.True(Tests.Wait.For(() => thread.IsStop(), 5));
+        }
+
+        [Fact]
         public void ReportThreadRetriesThenParksTheReport()
         {
             var queue = new Queue<ReportInfo>();

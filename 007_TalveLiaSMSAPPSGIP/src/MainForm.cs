@@ -1272,8 +1272,11 @@ namespace TalveLia.SMS.APPSGIP
                 lastLogDate = System.DateTime.Now.Day;
                 OpenLogFile();
                 // OpenLogFile stopped every worker, so Start brings them back through the database
-                // check. This runs whether or not the service had been started before.
-                Start();
+                // check, if the service had been started and is not exiting.
+                if (_isStart && !_allowExit)
+                {
+                    Start();
+                }
             }
         }
 
@@ -1567,8 +1570,8 @@ namespace TalveLia.SMS.APPSGIP
 
         private void MsgListBox_DoubleClick(object sender, System.EventArgs e)
         {
-            // SelectedIndex is -1 with no selection; row 0 is also ignored.
-            if (MsgListBox.SelectedIndex <= 0)
+            // SelectedIndex is -1 with no selection.
+            if (MsgListBox.SelectedIndex < 0)
             {
                 return;
             }

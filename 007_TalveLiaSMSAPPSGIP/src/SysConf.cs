@@ -53,10 +53,12 @@ namespace TalveLia.SMS.APPSGIP
                     _instance._reSubmitInterval = Utils.StrToInt(AppConfiguration.GetConfValue(AppFile, SGIPRESUBMITINTERVAL), 30); ;
                     _instance._terminateFreeInterval = Utils.StrToInt(AppConfiguration.GetConfValue(AppFile, SGIPTERMINATEFREEINTERVAL), 30); ;
 
-					// TryParse overwrites the preset 1 with 0 on failure, so a missing or bad
-					// value ends up as 0, not 1.
-					uint srcNodeSequence=1;
-					uint.TryParse(AppConfiguration.GetConfValue(AppFile, SGIPSRCNODESEQUENCE), out srcNodeSequence);
+					// A missing or bad value gives 1.
+					uint srcNodeSequence;
+					if (!uint.TryParse(AppConfiguration.GetConfValue(AppFile, SGIPSRCNODESEQUENCE), out srcNodeSequence))
+					{
+						srcNodeSequence = 1;
+					}
 					_instance._srcNodeSequence = srcNodeSequence;                                       
 
                     _instance._corpId = AppConfiguration.GetConfValue(AppFile, SGIPCORPID);

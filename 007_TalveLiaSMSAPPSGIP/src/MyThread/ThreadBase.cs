@@ -134,7 +134,7 @@ namespace TalveLia.SMS.APPSGIP.MyThread
         {
             try
             {
-                if (_thread != null && (_thread.ThreadState & (ThreadState.Stopped | ThreadState.Suspended | ThreadState.SuspendRequested)) == 0)
+                if (_thread != null && (_thread.ThreadState & (ThreadState.Unstarted | ThreadState.Stopped | ThreadState.Suspended | ThreadState.SuspendRequested)) == 0)
                 {
                     OnThreadState(ThreadState.Suspended);
 
@@ -158,6 +158,12 @@ namespace TalveLia.SMS.APPSGIP.MyThread
             {
                 if (_thread != null)
                 {
+                    // A suspended thread is resumed first; Abort on it would throw and leave it
+                    // suspended.
+                    if ((_thread.ThreadState & (ThreadState.Suspended | ThreadState.SuspendRequested)) != 0)
+                    {
+                        _thread.Resume();
+                    }
                     // Abort raises ThreadAbortException inside the target thread; when Run calls
                     // this on its own thread, the catch below ends the abort's effect here.
                     _thread.Abort();   //抛出取消异常
@@ -202,6 +208,10 @@ namespace TalveLia.SMS.APPSGIP.MyThread
             {
                 if (_thread != null)
                 {
+                    if ((_thread.ThreadState & (ThreadState.Suspended | ThreadState.SuspendRequested)) != 0)
+                    {
+                        _thread.Resume();
+                    }
                     _thread.Abort();   //抛出取消异常
                 }
             }

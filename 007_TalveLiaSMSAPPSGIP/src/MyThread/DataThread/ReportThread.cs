@@ -50,7 +50,7 @@ namespace TalveLia.SMS.APPSGIP.MyThread.DataThread
 
         public override void Stop()
         {
-            if (_thread != null && _thread.ThreadState == System.Threading.ThreadState.Suspended)
+            if (_thread != null && (_thread.ThreadState & (System.Threading.ThreadState.Suspended | System.Threading.ThreadState.SuspendRequested)) != 0)
             {
                 base.Stop();
             }

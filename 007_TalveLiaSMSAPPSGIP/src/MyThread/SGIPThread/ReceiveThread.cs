@@ -215,7 +215,7 @@ namespace TalveLia.SMS.APPSGIP.MyThread.SGIPThread
         /// </summary>
         public override void Stop()
         {
-            if (_thread != null && _thread.ThreadState == System.Threading.ThreadState.Suspended)
+            if (_thread != null && (_thread.ThreadState & (System.Threading.ThreadState.Suspended | System.Threading.ThreadState.SuspendRequested)) != 0)
             {
                 StartRun();
             }

@@ -156,7 +156,7 @@ namespace TalveLia.SMS.APPSGIP.MyThread.SGIPThread
                 #region 发送数据
 
                 // Keeps filling the window until the queue is empty, so one wake-up drains the
-                // whole backlog.
+                // whole backlog; the exit signal ends it early.
                 do
                 {
                     SlidingWindowSubmit(); //滑动发送（提交到滑动窗口）
@@ -166,7 +166,7 @@ namespace TalveLia.SMS.APPSGIP.MyThread.SGIPThread
                         _submitCounter = _submitQueue.Count;
                     }
                 }
-                while (_submitCounter > 0);
+                while (_submitCounter > 0 && !_syncEvents.ExitThreadEvent.WaitOne(0, false));
 
                 #endregion
             }
