@@ -168,6 +168,17 @@ namespace Tests
             gateway.Stop();
             Assert.True(Wait.For(() => gateway.AllStopped, 14));
         }
+
+        [Fact]
+        public void StopEndsAWorkerSuspendedWhileWaiting()
+        {
+            var thread = new ReportThread(new SyncEvents(), new Queue<ReportInfo>());
+            thread.StartRun();
+            Thread.Sleep(500);
+            thread.Suspend();
+            thread.Stop();
+            Assert.True(Wait.For(() => thread.IsStop(), 5));
+        }
     }
 
     /// <summary>

@@ -104,6 +104,12 @@ namespace TalveLia.SMS.APPCMPP2.MyThread
             {
                 if (_thread != null)
                 {
+                    // A suspended thread is resumed first; Abort on it would throw and leave it
+                    // suspended.
+                    if ((_thread.ThreadState & (ThreadState.Suspended | ThreadState.SuspendRequested)) != 0)
+                    {
+                        _thread.Resume();
+                    }
                     _thread.Abort();
                 }
             }

@@ -184,7 +184,7 @@ namespace TalveLia.SMS.APPCMPP2.MyThread.CMPPThread
         public override void Stop()
         {
             //如果线程正在挂起,继续运行它,使线程结束运行分配的资源,否则不能终止该线程
-            if (_thread != null && _thread.ThreadState == ThreadState.Suspended)
+            if (_thread != null && (_thread.ThreadState & (ThreadState.Suspended | ThreadState.SuspendRequested)) != 0)
             {
                 // A suspended thread cannot see the exit event, so it is resumed first.
                 StartRun();

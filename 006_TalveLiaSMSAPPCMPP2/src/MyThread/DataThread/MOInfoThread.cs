@@ -74,7 +74,7 @@ namespace TalveLia.SMS.APPCMPP2.MyThread.DataThread
         public override void Stop()
         {
             //如果线程正在挂起,继续运行它,使线程结束运行分配的资源,否则不能终止该线程
-            if (_thread != null && _thread.ThreadState == ThreadState.Suspended)
+            if (_thread != null && (_thread.ThreadState & (ThreadState.Suspended | ThreadState.SuspendRequested)) != 0)
             {
                 base.Stop();
             }

@@ -53,7 +53,7 @@ namespace TalveLia.SMS.APPCMPP2.MyThread.DataThread
 
         public override void Stop()
         {
-            if (_thread != null && _thread.ThreadState == ThreadState.Suspended)
+            if (_thread != null && (_thread.ThreadState & (ThreadState.Suspended | ThreadState.SuspendRequested)) != 0)
             {
                 base.Stop();
             }
