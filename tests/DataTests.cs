@@ -137,6 +137,34 @@ namespace Tests
         }
 
         [Fact]
+        public void UserByIdCarriesItsLastLogonTime()
+        {
+            string uuid = Guid.NewGuid().ToString();
+            Exec("INSERT INTO USERINFO (UUID, LOGONID, SYSTEMTIME, LAST_LOGON_TIME, ENABLED) VALUES (@p0, @p1, '2026-01-02 03:04:05', '2026-12-01 08:00:00', 1)",
+                uuid, "t" + uuid.Substring(0, 8));
+            UserInfo user = UserInfoBusiness.GetEntityByID(uuid);
+            Assert.Equal(new DateTime(2026, 1, 2, 3, 4, 5), user.SystemTime);
+            Assert.Equal(new DateTime(2026, 12, 1, 8, 0, 0), user.Lastlogintime);
+        }
+
+        [Fact]
+        public void ModuleLookupsGiveTheirConnectionBack()
+        {
+            string connectionString = AbstractDatabase.ConnectionString;
+            // With a pool of one connection, a lookup that keeps its connection leaves none for the next.
+            AbstractDatabase.ConnectionString = ConfigProvider.Instance().Dbconnectstring + ";Max Pool Size=1;Connect Timeout=5";
+            try
+            {
+                Assert.Equal("用户管理", ModuleBusiness.GetModuleByID("001").Name);
+                Assert.Equal("用户管理", ModuleBusiness.GetModuleByID("001").Name);
+            }
+            finally
+            {
+                AbstractDatabase.ConnectionString = connectionString;
+            }
+        }
+
+        [Fact]
         public void GetBKLawFactByIdReadsTheText()
         {
             Exec("INSERT INTO TB_PCCODE2 (ID_PCCODE2, PCCNT) VALUES (@p0, @p1)", 77, "并罚内容");

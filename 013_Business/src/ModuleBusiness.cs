@@ -52,18 +52,18 @@ namespace Business
         public static ModuleInfo GetModuleByID(string id)
         {
             ModuleInfo module = null;
-            // Only the first row is read, and the reader is never closed here, so its connection
-            // stays open until collected.
-            IDataReader dr= ModuleFactory.GetModuleByID(id);
-
-            if (dr.Read())
+            // Only the first row is read; closing the reader closes its connection.
+            using (IDataReader dr= ModuleFactory.GetModuleByID(id))
             {
-                module = new ModuleInfo();
-                module.Id = dr["M_ID"].ToString();
-                module.Name = dr["M_NAME"].ToString();
-                module.Caption = dr["M_CAPTION"].ToString();
-                module.Bit = Utils.StrToInt(dr["M_BIT"].ToString(), -1);
-                module.Remark = dr["M_REMARK"].ToString();
+                if (dr.Read())
+                {
+                    module = new ModuleInfo();
+                    module.Id = dr["M_ID"].ToString();
+                    module.Name = dr["M_NAME"].ToString();
+                    module.Caption = dr["M_CAPTION"].ToString();
+                    module.Bit = Utils.StrToInt(dr["M_BIT"].ToString(), -1);
+                    module.Remark = dr["M_REMARK"].ToString();
+                }
             }
             return module;
         }

@@ -34,9 +34,9 @@ namespace Business
                 ui.PinYin = row["PINYIN"].ToString();
                 ui.Gender=row["GENDER"].ToString();
 
-                // SystemTime and Lastlogintime are set to the current time here, not read from the
-                // row, unlike GetEntityByID.
-                ui.SystemTime = DateTime.Now;
+                DateTime nTime;
+                DateTime.TryParse(row["SYSTEMTIME"].ToString(), out nTime);
+                ui.SystemTime = nTime;
                 ui.UnitId = Utils.StrToInt(row["UNITID"].ToString(), 0);
                 ui.OfficeNumber = row["OFFICENUMBER"].ToString();
                 ui.Mobile=row["MOBILE"].ToString();
@@ -48,7 +48,8 @@ namespace Business
                 // A missing or non-numeric work group id becomes -1; the other numeric fields fall
                 // back to 0.
                 ui.Wg_UUID = Utils.StrToInt(row["WG_UUID"].ToString(), -1);
-                ui.Lastlogintime = DateTime.Now;
+                DateTime.TryParse(row["LAST_LOGON_TIME"].ToString(), out nTime);
+                ui.Lastlogintime = nTime;
                 ui.Lastloginip= row["LAST_LOGON_IP"].ToString();
                 ui.Enabled= Utils.StrToInt(row["ENABLED"].ToString(), 0);
                 ui.OnlineFlag= row["ONLINE_FLAG"].ToString();
@@ -92,9 +93,7 @@ namespace Business
                 ui.Priority = row["PRIORITY"].ToString();
                 ui.Wg_UUID = Utils.StrToInt(row["WG_UUID"].ToString(), -1);
                 nTime = DateTime.Now;
-                // Lastlogintime is read from the SYSTEMTIME column, so it always equals
-                // SystemTime.
-                DateTime.TryParse(row["SYSTEMTIME"].ToString(), out nTime);
+                DateTime.TryParse(row["LAST_LOGON_TIME"].ToString(), out nTime);
                 ui.Lastlogintime = nTime;
                 ui.Lastloginip = row["LAST_LOGON_IP"].ToString();
                 ui.Enabled = Utils.StrToInt(row["ENABLED"].ToString(), 0);
