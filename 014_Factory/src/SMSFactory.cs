@@ -162,9 +162,9 @@ namespace Factory
                 // A null or non-numeric value becomes 0, the default passed in.
                 int msgsum = Common.Utils.StrToInt(dr["MSGSUM"].ToString(), 0);
                 int msgsub = Common.Utils.StrToInt(dr["MSGSUB"].ToString(), 0);
-                // The phone type is always set to '1' here; the stored MOBILE_NO_TYPE is not read
-                // back.
-                model = new SMSInfo(guidTemp,mobileId,'1',smsContent,serviceNo,wapushUrl,intoTime,msgsum,msgsub);
+                // An empty MOBILE_NO_TYPE gives '1'.
+                string mobileNoType = dr["MOBILE_NO_TYPE"].ToString();
+                model = new SMSInfo(guidTemp,mobileId,mobileNoType.Length > 0 ? mobileNoType[0] : '1',smsContent,serviceNo,wapushUrl,intoTime,msgsum,msgsub);
 
 
             }
