@@ -13,8 +13,7 @@ namespace BaseDB
 			get { return m_dbconnectstring;}
 		}
 		/// <summary>
-		/// Empty placeholder values with pooling on; this stays in place when reading the settings
-		/// file throws.
+		/// Empty placeholder values with pooling on, until the settings file is read.
 		/// </summary>
 		private string	m_dbconnectstring="Data Source=;User ID=;Password=;Initial Catalog=;Pooling=true";
     }

@@ -68,7 +68,7 @@ namespace BaseDB
             ////得到配置文件中的数据库连接节点的内容
             try
             {
-                // If any of these four reads throws, the connection string keeps its default.
+                // If any of these four reads throws, no settings are returned and the error below is raised.
                 string strDataSource = Common.AppConfiguration.GetConfValue(strFilePath,"DataSource");
                 string strUserID = Common.AppConfiguration.GetConfValue(strFilePath,"UserID");
                 string strInitialCatalog = Common.AppConfiguration.GetConfValue(strFilePath,"InitialCatalog");
@@ -81,6 +81,7 @@ namespace BaseDB
             catch(Exception ex)
             {
                 ex.Message.ToString();
+                info = null;
             }
 
             ////判断读取配置是否出现错误
