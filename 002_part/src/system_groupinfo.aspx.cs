@@ -86,7 +86,7 @@ public partial class system_groupInfo : AdminPageBase
     //获取更新对象
     private void Edit()
     {
-        this.wg = WorkGroupBusiness.GetEntityByID(Utils.StrToInt(DNTRequest.GetString("key"),-1));        
+        this.wg = WorkGroupBusiness.GetEntityByID(Utils.StrToInt(DNTRequest.GetString("key"),-1)) ?? wg;        
         InitData();
     }
     private void InitData()

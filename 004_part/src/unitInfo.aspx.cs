@@ -77,7 +77,7 @@ public partial class system_unitInfo : AdminPageBase
 
     private void Edit()
     {
-        ut = UnitInfoBusiness.GetEntityByID(Utils.StrToInt(DNTRequest.GetString("key"), 0));
+        ut = UnitInfoBusiness.GetEntityByID(Utils.StrToInt(DNTRequest.GetString("key"), 0)) ?? ut;
         InitData();
     }
 
