@@ -182,7 +182,7 @@ namespace Tests
     }
 
     /// <summary>
-    /// 006 SubmitThread's link tests and flow limit, against a silent ISMG.
+    /// The CMPP2 gateway's SubmitThread: link tests and flow limit, against a silent ISMG.
     /// </summary>
     public class CMPPSubmitThreadRules : IDisposable
     {
