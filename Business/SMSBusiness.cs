@@ -24,26 +24,26 @@ namespace Business
         /// <returns> IList<SMSInfo> </returns>
         public static IList<SMSInfo> GetSMSInfo(int pagesize, int pageindex, string phoneNumber, string subNumber, string sendTimeBegin, string sendTimeEnd)
         {
-            IList<SMSInfo> remain = new List<SMSInfo>();  // 保存查询结果列表
+            IList<SMSInfo> result = new List<SMSInfo>();  // 保存查询结果列表
             DataTable dt = null;
             try
             {
                 dt = SMSFactory.GetSMSInfo(pagesize, pageindex, phoneNumber, subNumber, sendTimeBegin, sendTimeEnd);//查询数据
 
-                //如果查询结果不为空，则将查询的数据添加到remain列表中
+                //如果查询结果不为空，则将查询的数据添加到result列表中
                 if (dt != null)
                 {
                     foreach (DataRow row in dt.Rows)
                     {
                         string id = row["GUID"].ToString();
-                        string userId = row["MOBILE_NO"].ToString();
+                        string mobileNo = row["MOBILE_NO"].ToString();
                         string content = row["SMS_CONTENT"].ToString();
                         string subNumberTemp = row["SERV_NO"].ToString();
                         string url = row["WAPURL"].ToString();
                         string sendTimeTemp = row["INTO_TIME"].ToString();
                         int sum = Utils.StrToInt(row["MSGSUM"].ToString(), 0);
                         int sub = Utils.StrToInt(row["MSGSUB"].ToString(), 0);
-                        remain.Add(new SMSInfo(id, userId, '1', content, subNumberTemp, url, sendTimeTemp, sum, sub));
+                        result.Add(new SMSInfo(id, mobileNo, '1', content, subNumberTemp, url, sendTimeTemp, sum, sub));
                     }
 
                 }
@@ -54,7 +54,7 @@ namespace Business
                 // trace are lost to the caller.
                 throw new Exception("[GetSMSInfo]: " + ex.Message);
             }
-            return remain;
+            return result;
         }
 
         /// <summary>

@@ -54,7 +54,7 @@ namespace Business
                 ui.Enabled= Utils.StrToInt(row["ENABLED"].ToString(), 0);
                 ui.OnlineFlag= row["ONLINE_FLAG"].ToString();
                 ui.Onlineipaddr= row["ONLINE_IPADDR"].ToString();
-                ui.Vlidate= row["VALIDATE"].ToString();
+                ui.Validate= row["VALIDATE"].ToString();
                 ui.License= row["LICENSE"].ToString();
                 ui.Remark= row["REMARK"].ToString();
                 ret.Add(ui);
@@ -99,7 +99,7 @@ namespace Business
                 ui.Enabled = Utils.StrToInt(row["ENABLED"].ToString(), 0);
                 ui.OnlineFlag = row["ONLINE_FLAG"].ToString();
                 ui.Onlineipaddr = row["ONLINE_IPADDR"].ToString();
-                ui.Vlidate = row["VALIDATE"].ToString();
+                ui.Validate = row["VALIDATE"].ToString();
                 ui.License = row["LICENSE"].ToString();
                 ui.Remark = row["REMARK"].ToString();
             }

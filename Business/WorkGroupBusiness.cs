@@ -18,13 +18,13 @@ namespace Business
             DataTable dt = WorkGroupFactory.GetWorkGroupList(pagesize,pageindex);
             foreach(DataRow row in dt.Rows)
             {
-                Workgroup unit = new Workgroup();
-                unit.Wg_Id=Utils.StrToInt( row["WG_ID"].ToString(),0);
-                unit.Wg_Name=row["WG_NAME"].ToString();
-                unit.Wg_Priority=row["WG_PRIORITY"].ToString();
-                unit.Wg_Remark=row["WG_REMARK"].ToString();
-                unit.Wg_Enabled=Utils.StrToInt( row["WG_ENABLED"].ToString(), 0);
-                ret.Add(unit);
+                Workgroup wg = new Workgroup();
+                wg.Wg_Id=Utils.StrToInt( row["WG_ID"].ToString(),0);
+                wg.Wg_Name=row["WG_NAME"].ToString();
+                wg.Wg_Priority=row["WG_PRIORITY"].ToString();
+                wg.Wg_Remark=row["WG_REMARK"].ToString();
+                wg.Wg_Enabled=Utils.StrToInt( row["WG_ENABLED"].ToString(), 0);
+                ret.Add(wg);
             }
             return ret;
         }
@@ -35,17 +35,17 @@ namespace Business
         public static Workgroup GetEntityByID(int id)
         {
             DataTable dt = WorkGroupFactory.GetWorkGroupByID(id);
-            Workgroup unit=null;
+            Workgroup wg=null;
             foreach (DataRow row in dt.Rows)
             {
-                unit = new Workgroup();
-                unit.Wg_Id = Utils.StrToInt(row["WG_ID"].ToString(), 0);
-                unit.Wg_Name = row["WG_NAME"].ToString();
-                unit.Wg_Priority = row["WG_PRIORITY"].ToString();
-                unit.Wg_Remark = row["WG_REMARK"].ToString();
-                unit.Wg_Enabled = Utils.StrToInt(row["WG_ENABLED"].ToString(), 0);
+                wg = new Workgroup();
+                wg.Wg_Id = Utils.StrToInt(row["WG_ID"].ToString(), 0);
+                wg.Wg_Name = row["WG_NAME"].ToString();
+                wg.Wg_Priority = row["WG_PRIORITY"].ToString();
+                wg.Wg_Remark = row["WG_REMARK"].ToString();
+                wg.Wg_Enabled = Utils.StrToInt(row["WG_ENABLED"].ToString(), 0);
             }
-            return unit;
+            return wg;
         }
 
         public static int Count()

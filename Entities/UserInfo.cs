@@ -29,7 +29,7 @@ namespace Entities
         private int _enabled;
         private string _onlineflag;
         private string _onlineipaddr;
-        private string _vlidate;
+        private string _validate;
         private string _license;
         private string _remark;
         public UserInfo()
@@ -68,7 +68,7 @@ namespace Entities
             // UUID is a string here, while LogonInfo.Uuid and Wg_UUID are ints. Converting between
             // them is up to the caller.
             UUID = "";
-            Vlidate = "";
+            Validate = "";
             // Wg_UUID starts at 0, so a new user points at workgroup id 0, which is also
             // Workgroup's default Wg_Id.
             Wg_UUID = 0;
@@ -293,15 +293,15 @@ namespace Entities
                 _onlineipaddr = value;
             }
         }
-        public string Vlidate
+        public string Validate
         {
             get
             {
-                return _vlidate;
+                return _validate;
             }
             set
             {
-                _vlidate = value;
+                _validate = value;
             }
         }
         public string License

@@ -154,7 +154,7 @@ namespace Factory
             foreach (DataRow dr in dt.Rows)
             {
                 string guidTemp = dr["GUID"].ToString();
-                string mobileId = dr["MOBILE_NO"].ToString();
+                string mobileNo = dr["MOBILE_NO"].ToString();
                 string serviceNo = dr["SERV_NO"].ToString();
                 string smsContent = dr["SMS_CONTENT"].ToString();
                 string intoTime = dr["INTO_TIME"].ToString();
@@ -164,7 +164,7 @@ namespace Factory
                 int msgsub = Common.Utils.StrToInt(dr["MSGSUB"].ToString(), 0);
                 // An empty MOBILE_NO_TYPE gives '1'.
                 string mobileNoType = dr["MOBILE_NO_TYPE"].ToString();
-                model = new SMSInfo(guidTemp,mobileId,mobileNoType.Length > 0 ? mobileNoType[0] : '1',smsContent,serviceNo,wapushUrl,intoTime,msgsum,msgsub);
+                model = new SMSInfo(guidTemp,mobileNo,mobileNoType.Length > 0 ? mobileNoType[0] : '1',smsContent,serviceNo,wapushUrl,intoTime,msgsum,msgsub);
 
 
             }

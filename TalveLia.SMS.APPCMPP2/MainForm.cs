@@ -69,10 +69,10 @@ namespace TalveLia.SMS.APPCMPP2
             FormClosing += MainForm_FormClosing;
             _exitTimer.Interval = 1000;
             _exitTimer.Tick += OnExitTime;
-            InitDate();
+            InitData();
         }
 
-        void InitDate()
+        void InitData()
         {
             _dbTestThread = new DBTestThread(_exitEvents);
             _dbTestThread.DBTestEvent += ThreadAllStart;

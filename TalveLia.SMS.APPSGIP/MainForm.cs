@@ -170,7 +170,7 @@ namespace TalveLia.SMS.APPSGIP
 			// Required for Windows Form Designer support
 			//
 			InitializeComponent();
-			InitDate();
+			InitData();
 		}
 
 		/// <summary>
@@ -1005,7 +1005,7 @@ namespace TalveLia.SMS.APPSGIP
         }
         #endregion
 
-        void InitDate()
+        void InitData()
         {
             // Logs are opened before any worker exists, so the handlers attached below can write
             // from their first message.
@@ -1380,7 +1380,7 @@ namespace TalveLia.SMS.APPSGIP
         /// </summary>
         void StopAllThreadImmediately()
         {
-            // The null checks let this run from OpenLogFile before InitDate has created the
+            // The null checks let this run from OpenLogFile before InitData has created the
             // workers.
             if (_sgipClient != null && !_sgipClient.IsStop())
             {
@@ -1526,13 +1526,13 @@ namespace TalveLia.SMS.APPSGIP
             }
         }
 
-        private delegate void SetStateDelegate(Label labe, System.Threading.ThreadState state);
-        void OnSetState(Label labe, System.Threading.ThreadState state)
+        private delegate void SetStateDelegate(Label label, System.Threading.ThreadState state);
+        void OnSetState(Label label, System.Threading.ThreadState state)
         {
             if (this.InvokeRequired)
             { 
-                //在非创建线程中修改labe
-                this.Invoke(new SetStateDelegate(OnSetState), new object[] { labe,state });
+                //在非创建线程中修改label
+                this.Invoke(new SetStateDelegate(OnSetState), new object[] { label,state });
                 return;
             }
             // Only Running, Stopped and Suspended change the label; any other ThreadState leaves
@@ -1540,16 +1540,16 @@ namespace TalveLia.SMS.APPSGIP
             switch (state)
             {
                 case System.Threading.ThreadState.Running:
-                    labe.Text = "运行中...";
-                    labe.ForeColor = Color.Blue;
+                    label.Text = "运行中...";
+                    label.ForeColor = Color.Blue;
                     break;
                 case System.Threading.ThreadState.Stopped:
-                    labe.Text = "停止！";
-                    labe.ForeColor = Color.Red;
+                    label.Text = "停止！";
+                    label.ForeColor = Color.Red;
                     break;
                 case System.Threading.ThreadState.Suspended:
-                    labe.Text = "挂起";
-                    labe.ForeColor = Color.Yellow;
+                    label.Text = "挂起";
+                    label.ForeColor = Color.Yellow;
                     break;
             }
             System.Windows.Forms.Application.DoEvents();

@@ -34,15 +34,14 @@ namespace TalveLia.SMS.Entity
 
 
         /// <summary>
-        /// The down_time argument is kept as the done time; it stays a string, so no date check is
-        /// made here.
+        /// The done_time argument stays a string, so no date check is made here.
         /// </summary>
-        public ReportInfo(string msgId, string stat, bool success, string down_time, DateTime report_time, string mobile_no)
+        public ReportInfo(string msgId, string stat, bool success, string done_time, DateTime report_time, string mobile_no)
         {
             _msgId = msgId;
             _stat = stat;
             _success = success;
-            _done_time = down_time;
+            _done_time = done_time;
             _report_time = report_time;
             _mobile_no = mobile_no;
 

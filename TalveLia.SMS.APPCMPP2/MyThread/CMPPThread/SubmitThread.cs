@@ -108,15 +108,15 @@ namespace TalveLia.SMS.APPCMPP2.MyThread.CMPPThread
 
         protected override void Run()
         {
-            int countTemp = 0;
+            int submitCount = 0;
             while (true)
             {
                 //等待来自队列有数据的事件或链路检测间隔时间
                 while (!_syncEvents.NewItemEvent.WaitOne(_activeTestInterval))
                 {
                     lock (((System.Collections.ICollection)_submitQueue).SyncRoot) 
-                        countTemp = _submitQueue.Count; 
-                    if (countTemp <= 0)
+                        submitCount = _submitQueue.Count; 
+                    if (submitCount <= 0)
                         ActiveTest();
                 }
 
@@ -125,8 +125,8 @@ namespace TalveLia.SMS.APPCMPP2.MyThread.CMPPThread
                 {
                     SlidingWindowSubmit();
                     lock (((System.Collections.ICollection)_submitQueue).SyncRoot) 
-                        countTemp = _submitQueue.Count; 
-                } while (countTemp > 0);
+                        submitCount = _submitQueue.Count; 
+                } while (submitCount > 0);
             }
         }
 
@@ -168,7 +168,7 @@ namespace TalveLia.SMS.APPCMPP2.MyThread.CMPPThread
                 }
             }
 
-            int count1 = 0;//重发次数
+            int resubmitCount = 0;//重发次数
             // For each interval that passes with no window signal while messages remain, the first
             // two resend them all and the third marks the link down. At 30 s that takes at most 90
             // s.
@@ -178,8 +178,8 @@ namespace TalveLia.SMS.APPCMPP2.MyThread.CMPPThread
                 {
                     return;
                 }
-                count1++;
-                if (count1 <= 2)
+                resubmitCount++;
+                if (resubmitCount <= 2)
                 {
                     SlidingWindowReSubmit();
                 }

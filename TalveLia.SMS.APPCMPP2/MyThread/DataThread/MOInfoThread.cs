@@ -120,7 +120,7 @@ namespace TalveLia.SMS.APPCMPP2.MyThread.DataThread
             }
             catch (Exception e)
             {
-                string empty = string.Format("记录MO数据错误:{0}", e.Message);
+                string msg = string.Format("记录MO数据错误:{0}", e.Message);
                 // DBRetry runs 0 to 10 before this test fails, so a record is tried at most 12
                 // times in all before it is dropped.
                 if (moinfo.DBRetry < 11)
@@ -134,9 +134,9 @@ namespace TalveLia.SMS.APPCMPP2.MyThread.DataThread
                 }
                 else
                 {
-                    empty = string.Format("记录MO数据错误:{0}, 操过最大操作次数，放弃数据",e.Message);
+                    msg = string.Format("记录MO数据错误:{0}, 操过最大操作次数，放弃数据",e.Message);
                 }
-                OnMsg(empty, MsgLevel.Err);
+                OnMsg(msg, MsgLevel.Err);
                 
             }
         }

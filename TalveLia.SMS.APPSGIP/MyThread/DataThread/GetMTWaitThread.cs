@@ -81,8 +81,8 @@ namespace TalveLia.SMS.APPSGIP.MyThread.DataThread
 
         protected override void Run()
         {
-            List<MTWaitInfo> w_list = null;
-            int l_waitlong = _waitlong;
+            List<MTWaitInfo> list = null;
+            int wait = _waitlong;
             do
             {
                 // Check, fetch and enqueue run as one step under the suspend lock, so a suspend
@@ -90,14 +90,14 @@ namespace TalveLia.SMS.APPSGIP.MyThread.DataThread
                 lock (_syncSuspendLogLockObject)
                 {
                     CheckFull();
-                    w_list = GetMTWaitList();
-                    if (w_list != null && w_list.Count > 0)
+                    list = GetMTWaitList();
+                    if (list != null && list.Count > 0)
                     {
                         // A non-empty batch means more may be waiting, so the next poll runs
                         // without delay; an empty one waits 5 seconds.
-                        l_waitlong = _waitshort;
+                        wait = _waitshort;
                         SubmitInfo submit;
-                        foreach (MTWaitInfo waitInfo in w_list)
+                        foreach (MTWaitInfo waitInfo in list)
                         {
                             submit = new SubmitInfo(waitInfo, ShareData.SeqID, 1);
                             _submitData = submit;
@@ -108,10 +108,10 @@ namespace TalveLia.SMS.APPSGIP.MyThread.DataThread
                     }
                     else
                     {
-                        l_waitlong = _waitlong;
+                        wait = _waitlong;
                     }
                 }
-            } while (!_syncEvents.ExitThreadEvent.WaitOne(1000 * l_waitlong, false)); //结束线程信号
+            } while (!_syncEvents.ExitThreadEvent.WaitOne(1000 * wait, false)); //结束线程信号
 
             base.Stop();
         }

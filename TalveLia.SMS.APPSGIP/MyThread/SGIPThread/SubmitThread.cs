@@ -148,7 +148,7 @@ namespace TalveLia.SMS.APPSGIP.MyThread.SGIPThread
         /// </summary>
         protected override void Run()
         {
-            int _submitCounter = 0; //提交队列个数
+            int submitCount = 0; //提交队列个数
 
             // Index 1 of EventArray is the exit event; any other signal runs a send pass.
             while (WaitHandle.WaitAny(_syncEvents.EventArray) != 1) //接受到退出信号时结束
@@ -163,10 +163,10 @@ namespace TalveLia.SMS.APPSGIP.MyThread.SGIPThread
 
                     lock (((System.Collections.ICollection)_submitQueue).SyncRoot)
                     {
-                        _submitCounter = _submitQueue.Count;
+                        submitCount = _submitQueue.Count;
                     }
                 }
-                while (_submitCounter > 0 && !_syncEvents.ExitThreadEvent.WaitOne(0, false));
+                while (submitCount > 0 && !_syncEvents.ExitThreadEvent.WaitOne(0, false));
 
                 #endregion
             }
@@ -183,11 +183,11 @@ namespace TalveLia.SMS.APPSGIP.MyThread.SGIPThread
         {
             // Free slots = window size minus unconfirmed count; size 10 with 7 pending sends at
             // most 3.
-            int _submitDicPCount = _submitDicCount;
+            int count = _submitDicCount;
             SubmitInfo submitInfo = null;
 
             // 剩下的窗口量，滑动发送，提交到滑动窗口
-            for (int i = 1; i <= _slidingWindowSize - _submitDicPCount; i++)
+            for (int i = 1; i <= _slidingWindowSize - count; i++)
             {
                 submitInfo = _submitData;
                 if (submitInfo == null)
@@ -212,7 +212,7 @@ namespace TalveLia.SMS.APPSGIP.MyThread.SGIPThread
             }
 
             //重发计时器
-            int _rSeq = 0;
+            int resubmitCount = 0;
 
             // Each timeout with items still pending counts as one failed round; a window that
             // empties ends the wait.
@@ -224,9 +224,9 @@ namespace TalveLia.SMS.APPSGIP.MyThread.SGIPThread
                 }
 
                 //累加重发计数器
-                _rSeq++;
+                resubmitCount++;
 
-                if (_rSeq <= 2)
+                if (resubmitCount <= 2)
                 {
                     SlidingWindowReSubmit(); //滑动重发（从滑动窗口发送）
                 }
@@ -342,11 +342,11 @@ namespace TalveLia.SMS.APPSGIP.MyThread.SGIPThread
 
             // Takes the time since the last batch mark through ref, so the called method can move
             // the mark.
-            int _diffValue = Utils.DateDiffMilliseconds(ref _lastBatchTime);
-            if (_diffValue < 1000)
+            int spanTime = Utils.DateDiffMilliseconds(ref _lastBatchTime);
+            if (spanTime < 1000)
             {
                 // Keeps one batch per second: 400 ms elapsed gives a 600 ms sleep.
-                Thread.Sleep(1000 - _diffValue);
+                Thread.Sleep(1000 - spanTime);
                 _lastBatchTime = DateTime.Now;
             }
         }
