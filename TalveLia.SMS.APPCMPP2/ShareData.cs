@@ -36,7 +36,6 @@ namespace TalveLia.SMS.APPCMPP2
         {
             get
             {
-                uint t_SeqID;
                 lock (_syncSeqIDLockObject)
                 {
                     // Wraps before the counter can reach uint.MaxValue, so the largest value
@@ -46,9 +45,8 @@ namespace TalveLia.SMS.APPCMPP2
                     {
                         _seqId = 0;
                     }
-                    t_SeqID = _seqId = _seqId + 1;
+                    return _seqId = _seqId + 1;
                 }
-                return t_SeqID;
             }
         }
 
@@ -63,12 +61,10 @@ namespace TalveLia.SMS.APPCMPP2
             get
             {
                 ///加互斥量
-                int t_ActiveSeq;
                 lock (_syncActiveSeqObject)
                 {
-                    t_ActiveSeq = _activeSeq;
+                    return _activeSeq;
                 }
-                return t_ActiveSeq;
             }
             set
             {

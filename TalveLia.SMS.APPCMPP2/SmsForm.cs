@@ -250,9 +250,7 @@ namespace TalveLia.SMS.APPCMPP2
                     return;
                 }
                 MTWaitInfo mtWait = new MTWaitInfo("0",LONG_SERV_NO.Text,SERVCODE.Text, MOBILE_NO.Text, 1, "01", "0", SMS_CONTENT.Text, "", WAPURL.Text, 1, 1);
-                SubmitInfo submitInfo = new SubmitInfo(mtWait, ShareData.SeqID,1);
-             
-                _submitData = submitInfo;
+                _submitData = new SubmitInfo(mtWait, ShareData.SeqID,1);
                 // The item is enqueued before the event is set, so a worker woken by the signal
                 // finds it already queued.
                 _submitEvents.NewItemEvent.Set();                

@@ -53,14 +53,12 @@ namespace TalveLia.SMS.APPCMPP2.MyThread.CMPPThread
         {
             get
             {
-                int t_submitDicCount;
                 // The dictionary is shared with other threads, so even the count is read under the
                 // lock they use.
                 lock (_syncSlidingWindowDicObject)
                 {
-                    t_submitDicCount = _slidingWindowDic.Count;
+                    return _slidingWindowDic.Count;
                 }
-                return t_submitDicCount;
             }
         }
         /// <summary>
@@ -70,13 +68,11 @@ namespace TalveLia.SMS.APPCMPP2.MyThread.CMPPThread
         {
             get
             {
-                SubmitInfo t_Submit;
                 lock (((ICollection)_submitOKQueue).SyncRoot)
                 {
                     if (_submitOKQueue.Count > 0)
                     {
-                        t_Submit = _submitOKQueue.Dequeue();
-                        return t_Submit;
+                        return _submitOKQueue.Dequeue();
                     }
                 }
                 return null;
@@ -97,13 +93,11 @@ namespace TalveLia.SMS.APPCMPP2.MyThread.CMPPThread
         {
             get
             {
-                byte[] t_Data;
                 lock (((ICollection)_submitRespQueue).SyncRoot)
                 {
                     if (_submitRespQueue.Count > 0)
                     {
-                        t_Data = _submitRespQueue.Dequeue();
-                        return t_Data;
+                        return _submitRespQueue.Dequeue();
                     }
                 }
                 return null;
@@ -200,14 +194,13 @@ namespace TalveLia.SMS.APPCMPP2.MyThread.CMPPThread
             try
             {
                 int slidingWindowNum = 0;
-                byte[] databyte = data;
-                CMPP_SUBMIT_RESP response = new CMPP_SUBMIT_RESP(databyte);
+                CMPP_SUBMIT_RESP response = new CMPP_SUBMIT_RESP(data);
                 lock (_syncSlidingWindowDicObject)
                 {
                     // Matched on the header sequence id, the same number used as the
                     // sliding-window key when the message was sent; an unknown id leaves submit
                     // null.
-                    _slidingWindowDic.TryGetValue((ulong)response.Header.Sequence_Id, out submit);
+                    _slidingWindowDic.TryGetValue(response.Header.Sequence_Id, out submit);
                 }
                 //匹配不上submit发送记录
                 if (submit==null)
@@ -220,7 +213,7 @@ namespace TalveLia.SMS.APPCMPP2.MyThread.CMPPThread
                 // to decide whether to release the window.
                 lock (_syncSlidingWindowDicObject)
                 {
-                    _slidingWindowDic.Remove((ulong)response.Header.Sequence_Id);
+                    _slidingWindowDic.Remove(response.Header.Sequence_Id);
                     slidingWindowNum = _slidingWindowDic.Count;
                 }
 

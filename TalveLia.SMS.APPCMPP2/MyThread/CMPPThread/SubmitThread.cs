@@ -19,12 +19,10 @@ namespace TalveLia.SMS.APPCMPP2.MyThread.CMPPThread
         {
             get
             {
-                int count = 0;
                 lock (_syncSlidingWindowDicObject)
                 {
-                    count = _slidingWindowDic.Count;
+                    return _slidingWindowDic.Count;
                 }
-                return count;
             }
         }
 
@@ -213,7 +211,7 @@ namespace TalveLia.SMS.APPCMPP2.MyThread.CMPPThread
                     // An entry whose response came in since the copy is not sent again.
                     lock (_syncSlidingWindowDicObject)
                     {
-                        if (!_slidingWindowDic.ContainsKey((ulong)submit.SeqID)) continue;
+                        if (!_slidingWindowDic.ContainsKey(submit.SeqID)) continue;
                     }
                     if (!CMPPSubmit(submit))
                     {
@@ -245,7 +243,7 @@ namespace TalveLia.SMS.APPCMPP2.MyThread.CMPPThread
                 {
                     // A resend finds its SeqID already present. Dictionary.Add then throws, and
                     // the catch keeps the existing entry.
-                    _slidingWindowDic.Add((ulong)submit.SeqID, submit);
+                    _slidingWindowDic.Add(submit.SeqID, submit);
                 }
             }
             catch (Exception)

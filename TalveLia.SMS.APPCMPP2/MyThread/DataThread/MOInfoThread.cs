@@ -32,13 +32,11 @@ namespace TalveLia.SMS.APPCMPP2.MyThread.DataThread
         {
             get
             {
-                MOInfo t_MOInfo;
                 lock (((ICollection)_moinfoQueue).SyncRoot)
                 {
                     if (_moinfoQueue.Count > 0)
                     {
-                        t_MOInfo = _moinfoQueue.Dequeue();
-                        return t_MOInfo;
+                        return _moinfoQueue.Dequeue();
                     }
                 }
                 return null;
