@@ -40,10 +40,8 @@ namespace TalveLia.SMS.APPSGIP
                     return;
                 }
 
-                Guid g = Guid.NewGuid();
-
                 //等待上行队列类
-                MTWaitInfo mtWaitInfo = new MTWaitInfo(g.ToString(),
+                MTWaitInfo mtWaitInfo = new MTWaitInfo(Guid.NewGuid().ToString(),
                     LONG_SERV_NO.Text ,   //  长号码
                     SERVCODE.Text,        //  业务代码  这个值必须正确
                     MOBILE_NO.Text,       //  目标手机号
@@ -59,10 +57,9 @@ namespace TalveLia.SMS.APPSGIP
 
 
                 //待提交数据类
-                SubmitInfo submit = new SubmitInfo(mtWaitInfo, ShareData.SeqID, 1);
                 // Assigning enqueues under the lock. It does not replace anything, so each click
                 // adds one more item.
-                _submitData = submit;
+                _submitData = new SubmitInfo(mtWaitInfo, ShareData.SeqID, 1);
                 // Signal only after the enqueue, so a worker woken by the event finds the item
                 // already queued.
                 _submitEvents.NewItemEvent.Set();
@@ -114,15 +111,11 @@ namespace TalveLia.SMS.APPSGIP
         {
             get
             {
-                Int32 count;
-
                 // The count is a snapshot and may change as soon as the lock is released.
                 lock (((System.Collections.ICollection)_submitQueue).SyncRoot)
                 {
-                    count = _submitQueue.Count;
+                    return _submitQueue.Count;
                 }
-
-                return count;
             }
         }
     }

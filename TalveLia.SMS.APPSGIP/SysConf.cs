@@ -49,9 +49,9 @@ namespace TalveLia.SMS.APPSGIP
 
                     // Window size falls back to 10; both intervals fall back to 30 and are read as
                     // seconds by SubmitThread.
-                    _instance._slidingWindowSize = Utils.StrToInt(AppConfiguration.GetConfValue(AppFile, SGIPSLIDINGWINDOWSIZE), 10); ;
-                    _instance._reSubmitInterval = Utils.StrToInt(AppConfiguration.GetConfValue(AppFile, SGIPRESUBMITINTERVAL), 30); ;
-                    _instance._terminateFreeInterval = Utils.StrToInt(AppConfiguration.GetConfValue(AppFile, SGIPTERMINATEFREEINTERVAL), 30); ;
+                    _instance._slidingWindowSize = Utils.StrToInt(AppConfiguration.GetConfValue(AppFile, SGIPSLIDINGWINDOWSIZE), 10);
+                    _instance._reSubmitInterval = Utils.StrToInt(AppConfiguration.GetConfValue(AppFile, SGIPRESUBMITINTERVAL), 30);
+                    _instance._terminateFreeInterval = Utils.StrToInt(AppConfiguration.GetConfValue(AppFile, SGIPTERMINATEFREEINTERVAL), 30);
 
 					// A missing or bad value gives 1.
 					uint srcNodeSequence;

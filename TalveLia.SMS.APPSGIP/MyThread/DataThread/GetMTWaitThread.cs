@@ -52,12 +52,10 @@ namespace TalveLia.SMS.APPSGIP.MyThread.DataThread
         {
             get
             {
-                int result = 0;
                 lock (((System.Collections.ICollection)_submitQueue).SyncRoot)
                 {
-                    result = _submitQueue.Count;
+                    return _submitQueue.Count;
                 }
-                return result;
             }
         }
 
@@ -96,11 +94,9 @@ namespace TalveLia.SMS.APPSGIP.MyThread.DataThread
                         // A non-empty batch means more may be waiting, so the next poll runs
                         // without delay; an empty one waits 5 seconds.
                         wait = _waitshort;
-                        SubmitInfo submit;
                         foreach (MTWaitInfo waitInfo in list)
                         {
-                            submit = new SubmitInfo(waitInfo, ShareData.SeqID, 1);
-                            _submitData = submit;
+                            _submitData = new SubmitInfo(waitInfo, ShareData.SeqID, 1);
                         }
                         // Signalled once per batch, after all items are queued, so the consumer
                         // wakes to a full batch.

@@ -28,9 +28,7 @@ namespace TalveLia.SMS.APPSGIP.MyThread.DataThread
                     //重置成功
                     resetok = true;
                     //打印日志，可以跳出
-                    string tmpmsg = string.Format("重置数据库待下行数据{0}成功", _out_gateway_id);
-
-                    OnMsg(tmpmsg, MsgLevel.Debug);
+                    OnMsg(string.Format("重置数据库待下行数据{0}成功", _out_gateway_id), MsgLevel.Debug);
                 }
                 catch (Exception ex)
                 {

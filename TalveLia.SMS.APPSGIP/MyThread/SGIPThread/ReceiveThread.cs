@@ -233,8 +233,7 @@ namespace TalveLia.SMS.APPSGIP.MyThread.SGIPThread
             {
                 // Only the header is read here; the full packet is parsed again by the handler
                 // that owns that command.
-                MessageEventArgs e = new MessageEventArgs(data);
-                MessageHeader header = e.Header;
+                MessageHeader header = new MessageEventArgs(data).Header;
                 switch (header.Command_Id)
                 {
                     case SGIP_Command_Id.SGIP_BIND_RESP:    // 处理连接SGIP请求
@@ -269,8 +268,7 @@ namespace TalveLia.SMS.APPSGIP.MyThread.SGIPThread
             // Runs on the server's receive callback, not on this worker thread.
             try
             {
-                MessageEventArgs e = new MessageEventArgs(data);
-                MessageHeader header = e.Header;
+                MessageHeader header = new MessageEventArgs(data).Header;
                 switch (header.Command_Id)
                 {
                     case SGIP_Command_Id.SGIP_DELIVER:			//接收MO消息
@@ -402,8 +400,7 @@ namespace TalveLia.SMS.APPSGIP.MyThread.SGIPThread
         {
             _sgipClient.IsConnected = false;
 
-            MessageEventArgs e = new MessageEventArgs(data);
-            MessageHeader header = e.Header;
+            MessageHeader header = new MessageEventArgs(data).Header;
             // The unbind is answered with the request's own sequence values.
             _sgipClient.UnbindResp(header.SrcNodeSequence, header.DateSequence, header.Sequence_Id);
 

@@ -61,12 +61,10 @@ namespace TalveLia.SMS.APPSGIP.MyThread.SGIPThread
             // is read.
             get
             {
-                int returnValue = 0;
                 lock (_syncSlidingWindowDicObject)//相当于手工Monitor.Enter和Monitor.Exit
                 {
-                    returnValue = _slidingWindowDic.Count;
+                    return _slidingWindowDic.Count;
                 }
-                return returnValue;
             }
         }
 
@@ -270,7 +268,7 @@ namespace TalveLia.SMS.APPSGIP.MyThread.SGIPThread
                     // An entry whose response came in since the copy is not sent again.
                     lock (_syncSlidingWindowDicObject)
                     {
-                        if (!_slidingWindowDic.ContainsKey((ulong)submitInfo.SeqID)) continue;
+                        if (!_slidingWindowDic.ContainsKey(submitInfo.SeqID)) continue;
                     }
                     if (!SGIPSubmit(submitInfo))
                     {
@@ -309,17 +307,17 @@ namespace TalveLia.SMS.APPSGIP.MyThread.SGIPThread
                 {
                     // A resend reuses the same SeqID, so Add throws and the empty catch keeps the
                     // first entry.
-                    _slidingWindowDic.Add((ulong)submit.SeqID, submit);
+                    _slidingWindowDic.Add(submit.SeqID, submit);
                 }
             }
             catch (Exception)
             {
             }
             _sgipClient.Submit(submit.MTWait.LONG_SERV_NO, _feeMobile, submit.MTWait.MOBILE_NO, submit.MTWait.SMS_CONTENT, submit.MTWait.LINKID, submit.SeqID,submit.MTWait.WapURL,submit.MTWait.MSG_SUM, submit.MTWait.MSG_SUB);
-            string _temp = string.Format("发送短信 手机号码=[{0}] 发送号码=[{1}] 内容=[{2}]",
+            string msg = string.Format("发送短信 手机号码=[{0}] 发送号码=[{1}] 内容=[{2}]",
                 submit.MTWait.MOBILE_NO, submit.MTWait.LONG_SERV_NO, submit.MTWait.SMS_CONTENT
                 );
-            OnMsg(_temp, MsgLevel.Msg);
+            OnMsg(msg, MsgLevel.Msg);
             // Stamped after the send call, so it holds the latest attempt time.
             submit.SubmitTime = DateTime.Now;
 
