@@ -85,14 +85,12 @@ namespace BaseDB
         public class ConfigInfoCollectionEnumerator : System.Collections.IEnumerator
         {
             private System.Collections.IEnumerator _enumerator;
-            private System.Collections.IEnumerable _temp;
 
             public ConfigInfoCollectionEnumerator(ConfigInfoCollection mappings)
             {
                 // The cast makes this call reach CollectionBase's own GetEnumerator; calling the
                 // hiding typed method here would recurse until the stack overflows.
-                _temp = ((System.Collections.IEnumerable)(mappings));
-                _enumerator = _temp.GetEnumerator();
+                _enumerator = ((System.Collections.IEnumerable)(mappings)).GetEnumerator();
             }
 
             public ConfigInfo Current

@@ -78,9 +78,8 @@ namespace BaseDB
                 // Source=db1;User ID=sa;Password=pw;Initial Catalog=Shop;Pooling=true".
                 info.Dbconnectstring=string.Format("Data Source={0};User ID={1};Password={2};Initial Catalog={3};Pooling=true",strDataSource,strUserID,strPassword,strInitialCatalog);
             }
-            catch(Exception ex)
+            catch(Exception)
             {
-                ex.Message.ToString();
                 info = null;
             }
 

@@ -97,8 +97,7 @@ namespace Business
                 {
                     //如果号码格式不正确则不执行添加动作
                     if (!checkPhoneNumberFormat(phoneNumber)) continue;
-                    Guid uuid = Guid.NewGuid();
-                    SMSInfo smsInfo = new SMSInfo(uuid.ToString(), phoneNumber, '1', smsContent, subNumber, wapPushAddr, sendTime, 1, 1);
+                    SMSInfo smsInfo = new SMSInfo(Guid.NewGuid().ToString(), phoneNumber, '1', smsContent, subNumber, wapPushAddr, sendTime, 1, 1);
                     SMSFactory.AddSMSInfo(smsInfo);
                 }
             }
@@ -132,7 +131,7 @@ namespace Business
             if (phoneNumber == null || phoneNumber.Length != 11)
             {
                 rightFlag = false;
-            };
+            }
             return rightFlag;
         }
 

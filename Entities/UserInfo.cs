@@ -55,9 +55,7 @@ namespace Entities
             PinYin = "";
             // Builds a 100-character string of '0' by padding "0" out to width 100. It has the
             // same length and content as Workgroup's default Wg_Priority.
-            string stPri = "0";
-            stPri = stPri.PadLeft(100, '0');
-            Priority = stPri;
+            Priority = "0".PadLeft(100, '0');
             Remark = "";
             // This must come after Lastlogintime is set. If it ran earlier, it would copy
             // DateTime's default value instead.

@@ -15,12 +15,10 @@ namespace Entities
         {
             Wg_Id = 0;
             Wg_Name = "";
-            string stPri = "0";
             // PadLeft pads the single "0" out to a total width of 100, so a new workgroup's
             // permission string is exactly 100 '0' characters. This matches the default priority
             // string a new user gets.
-            stPri = stPri.PadLeft(100, '0');
-            Wg_Priority = stPri;
+            Wg_Priority = "0".PadLeft(100, '0');
             Wg_Remark = "";
             // A new workgroup starts as enabled (1).
             Wg_Enabled = 1;

@@ -54,9 +54,7 @@ public partial class system_groupInfo : AdminPageBase
         wg.Wg_Remark = DNTRequest.GetString("remark");
         wg.Wg_Enabled = Utils.StrToInt(DNTRequest.GetString("enabled"), 0);
         string[] mprBit = Utils.SplitString(DNTRequest.GetString("mprBit"), ",");
-        string bit0 = "0";
-        bit0 = bit0.PadLeft(100, '0');
-        StringBuilder s = new StringBuilder( bit0 );
+        StringBuilder s = new StringBuilder("0".PadLeft(100, '0'));
         try
         { 
             foreach( string b in mprBit )

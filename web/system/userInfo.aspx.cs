@@ -71,9 +71,7 @@ public partial class system_userInfo : AdminPageBase
             //手工设置
             uf.Wg_UUID = 0;
             string[] chkMpritems = Utils.SplitString(DNTRequest.GetString("mprBit"), ",");
-            string prompt = "0";
-            prompt = prompt.PadLeft(100, '0');
-            StringBuilder priorityBit = new StringBuilder(prompt);
+            StringBuilder priorityBit = new StringBuilder("0".PadLeft(100, '0'));
             try
             {
                 foreach (string _id in chkMpritems)
