@@ -8,7 +8,7 @@ namespace TalveLia.SMS.APPCMPP2
         /// <summary>
         /// 当前接入ISMG序列号
         /// </summary>
-        private static int _currentISMG = 1;
+        private static int _currentISMG = (int)ISMG.CM;
         /// <summary>
         /// Read without locking, so callers see only the value; nothing shown here ever changes it
         /// from 1.

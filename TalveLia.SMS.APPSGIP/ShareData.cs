@@ -14,7 +14,7 @@ namespace TalveLia.SMS.APPSGIP
         /// <summary>
         /// Used as the ISMG tag on MO records and on parked reports.
         /// </summary>
-        private static int _currentISMG = 2;
+        private static int _currentISMG = (int)ISMG.CU;
 
         public static int CurrentISMG
         {

@@ -42,10 +42,10 @@ namespace TalveLia.SMS.APPSGIP
                     _instance._dbUserID = AppConfiguration.GetConfValue(AppFile, SGIPDBUSERID);
                     _instance._dbPassWD = AppConfiguration.GetConfValue(AppFile, SGIPDBPASSWD);
 
-                    // Numeric fallbacks: 100 list rows, 10 messages per batch and message level 2.
+                    // Numeric fallbacks: 100 list rows, 10 messages per batch and message level Msg.
                     _instance._msgListBoxMaxRow = Utils.StrToInt(AppConfiguration.GetConfValue(AppFile, SGIPMSGLISTBOXMAXROW), 100);
                     _instance._mtLimit = Utils.StrToInt(AppConfiguration.GetConfValue(AppFile, SGIPMTLIMIT), 10);
-                    _instance._currentMsgLevel = Utils.StrToInt(AppConfiguration.GetConfValue(AppFile, SGIPCURRENTMSGLEVEL), 2);
+                    _instance._currentMsgLevel = Utils.StrToInt(AppConfiguration.GetConfValue(AppFile, SGIPCURRENTMSGLEVEL), (int)MsgLevel.Msg);
 
                     // Window size falls back to 10; both intervals fall back to 30 and are read as
                     // seconds by SubmitThread.
