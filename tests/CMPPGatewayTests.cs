@@ -109,11 +109,11 @@ namespace Tests
         }
     }
 
-    public class CMPPGatewayJobs : IClassFixture<CMPPGateway>
+    public class CMPPGatewayMessaging : IClassFixture<CMPPGateway>
     {
         readonly CMPPGateway _gateway;
 
-        public CMPPGatewayJobs(CMPPGateway gateway)
+        public CMPPGatewayMessaging(CMPPGateway gateway)
         {
             _gateway = gateway;
             Assert.True(Wait.For(() => gateway.Client.IsConnected, 30), string.Join("\n", gateway.Messages));

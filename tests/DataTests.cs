@@ -15,7 +15,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The data jobs through the project's own classes, against the database stand-in that test.sh starts.
+    /// The data operations through the project's own classes, against the database stand-in that test.sh starts.
     /// </summary>
     public class DataTests
     {

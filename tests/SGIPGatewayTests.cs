@@ -149,11 +149,11 @@ namespace Tests
         }
     }
 
-    public class SGIPGatewayJobs : IClassFixture<SGIPGateway>
+    public class SGIPGatewayMessaging : IClassFixture<SGIPGateway>
     {
         readonly SGIPGateway _gateway;
 
-        public SGIPGatewayJobs(SGIPGateway gateway)
+        public SGIPGatewayMessaging(SGIPGateway gateway)
         {
             _gateway = gateway;
             Assert.True(Wait.For(() => gateway.Client.IsConnected, 30), string.Join("\n", gateway.Messages));
