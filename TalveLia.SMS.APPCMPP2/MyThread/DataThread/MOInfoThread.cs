@@ -85,7 +85,7 @@ namespace TalveLia.SMS.APPCMPP2.MyThread.DataThread
         /// </summary>
         protected override void Run()
         {
-            MOInfo t_moinfo = null;
+            MOInfo moinfodata = null;
             // Index 1 is the exit event; any other wakeup drains the whole queue.
             while (WaitHandle.WaitAny(_syncEvents.EventArray) != 1)
             {
@@ -95,13 +95,13 @@ namespace TalveLia.SMS.APPCMPP2.MyThread.DataThread
                     lock (_syncSuspendLogLockObject)
                     {
                         
-                        t_moinfo = _moinfoData;
-                        if (t_moinfo != null)
+                        moinfodata = _moinfoData;
+                        if (moinfodata != null)
                         {
-                            DealData(t_moinfo);
+                            DealData(moinfodata);
                         }
                     }
-                } while (t_moinfo != null);
+                } while (moinfodata != null);
                 
             }
 
